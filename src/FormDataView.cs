@@ -71,7 +71,7 @@ namespace FormatDefinition
             // A null text becomes "", so the Load handler skips the preview and Preview's length
             // check cannot fail on null.
             m_fileText = text ?? "";
-            txtboxFilePath.Text = Utility.Clone(path);
+            txtboxFilePath.Text = FormatDefinition.Data.Utility.Clone(path);
             dgData.ReadOnly = true;
             // Localize reads every caption from the parent form's resource manager, so fdt must
             // not be null.

@@ -873,7 +873,7 @@ namespace FormatDefinition
             m_logger.Write("Language is " + m_language, TraceLevel.Info);
 			
 			//Activate the MappingTarget class
-			MappingFunction af =  MappingTargetManager.OpenMappingFunction;
+			bool af =  MappingTargetManager.OpenMappingFunction;
             
             #region Initianize menu items and bars
 			//Set the enable/disable status of the menu items and the slide bar

@@ -25,6 +25,15 @@ namespace FormatDefinition
 		private static Hashtable htAllFDForms = new Hashtable();
 		public static Hashtable AllFDForms{get{return htAllFDForms;}}
 		#endregion
+		[STAThread]
+		static void Main()
+		{
+			SetApplication();
+			AddMenuItems();
+			SBO_Application.MenuEvent += SBO_Application_MenuEvent;
+			SBO_Application.AppEvent += SBO_Application_AppEvent;
+			System.Windows.Forms.Application.Run();
+		}
 		//creates the conection with SAP
 		//All other Objects are retrived using this connection
 		//!!must be called before any other object is referenced

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Drawing;
 using System.Diagnostics;
-using FormatDefinition.Lib;
 using System.Threading;
-using UPoint = FormatDefinition.Lib.Point;
-using FormatDefinition.Data.Conditional;
 using FormatDefinition.Data.Mapping;
 
 namespace FormatDefinition.Data
@@ -19,13 +16,13 @@ namespace FormatDefinition.Data
     public AtomField(string name)
       : base(name)
     {
-      m_type = NodeType.AtomField;
+      m_type = NodeType.ATOMFLD;
     }
 
     public AtomField(string name, int index)
       : base(name, index)
     {
-      m_type = NodeType.AtomField;
+      m_type = NodeType.ATOMFLD;
     }
 
     /// <summary>
@@ -35,7 +32,7 @@ namespace FormatDefinition.Data
     {
       try
       {
-        m_type = NodeType.AtomField;
+        m_type = NodeType.ATOMFLD;
         // NodeID is optional in the XML. When it is absent, the value left by the base constructor
         // is used as the registration key.
         if (e.SelectSingleNode("NodeID") != null)
@@ -91,7 +88,7 @@ namespace FormatDefinition.Data
         // A load failure is logged against the form registered under the current thread's name and
         // is not rethrown. The field is returned partly populated, holding whatever was read
         // before the failing element.
-        Helpers.FormFDT form = (Startup.AllFDForms[Thread.CurrentThread.Name] as Helpers.FormFDT);
+        FormatDefinition.FormFDT form = (Startup.AllFDForms[Thread.CurrentThread.Name] as FormatDefinition.FormFDT);
         if (form != null)
         {
           form.FDLogger.Write(

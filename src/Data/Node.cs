@@ -515,18 +515,18 @@ namespace FormatDefinition.Data
 		}
 
 		/// <summary>
-		/// Says whether n1 may hold n2: a format or segment holds segments and fields, a field
-		/// holds repeat, ancestor and intermediate ancestor, a repeat holds discriminators, and the
-		/// rest hold nothing.
+		/// Says whether n1 may hold n2: the root or a segment group holds segment groups and
+		/// segments, a segment holds fields, conditional fields and calculated fields, a
+		/// conditional field holds result fields, and the rest hold nothing.
 		/// </summary>
 		public static bool CanContain(IData n1, IData n2)
 		{
 			bool result = false;
 			switch (n1.DataType)
 			{
-				case (int) DataTypes.FORMAT:
-					if (n2.DataType == (int) DataTypes.SEGMENT
-						|| n2.DataType == (int) DataTypes.FIELD)
+				case (int) NodeType.ROOT:
+					if (n2.DataType == (int) NodeType.SEGGROUP
+						|| n2.DataType == (int) NodeType.NORMALSEG)
 					{
 						result = true;
 					}
@@ -537,19 +537,19 @@ namespace FormatDefinition.Data
 					}
 
 					break;
-				case (int) DataTypes.SEGMENT:
-					if (n2.DataType == (int) DataTypes.SEGMENT 
-						|| n2.DataType == (int) DataTypes.FIELD)
+				case (int) NodeType.SEGGROUP:
+					if (n2.DataType == (int) NodeType.SEGGROUP 
+						|| n2.DataType == (int) NodeType.NORMALSEG)
 					{
 						result = true;
 					}
 					else
 						result = false;
 					break;
-				case (int) DataTypes.FIELD:
-					if (n2.DataType == (int) DataTypes.REPEAT 
-						|| n2.DataType == (int) DataTypes.ANCESTOR
-						|| n2.DataType == (int) DataTypes.INTERMEDIATE_ANCESTOR)
+				case (int) NodeType.NORMALSEG:
+					if (n2.DataType == (int) NodeType.CONFLD 
+						|| n2.DataType == (int) NodeType.NORMALFLD
+						|| n2.DataType == (int) NodeType.TECHFLD)
 					{
 						result = true;
 					}
@@ -558,11 +558,11 @@ namespace FormatDefinition.Data
 						result = false;
 					}
 					break;
-				case (int) DataTypes.ANCESTOR:
+				case (int) NodeType.NORMALFLD:
 					result = false;
 					break;
-				case (int) DataTypes.REPEAT:
-					if (n2.DataType == (int) DataTypes.DISCRIMINATOR)
+				case (int) NodeType.CONFLD:
+					if (n2.DataType == (int) NodeType.ATOMFLD)
 					{
 						result = true;
 					}
@@ -571,10 +571,10 @@ namespace FormatDefinition.Data
 						result = false;
 					}
 					break;
-				case (int) DataTypes.DISCRIMINATOR:
+				case (int) NodeType.ATOMFLD:
 					result = false;
 					break;
-				case (int) DataTypes.INTERMEDIATE_ANCESTOR:
+				case (int) NodeType.TECHFLD:
 					result = false;
 					break;
 			}
@@ -687,8 +687,8 @@ namespace FormatDefinition.Data
 
 			string regex = ""; // regex for positive
 
-			// Intermediate ancestors return "" and keep the cleared Regex.
-			if (DataType == (int) DataTypes.INTERMEDIATE_ANCESTOR)
+			// Calculated fields return "" and keep the cleared Regex.
+			if (DataType == (int) NodeType.TECHFLD)
 			{
 				return "";
 			}

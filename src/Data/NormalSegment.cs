@@ -7,7 +7,6 @@ namespace FormatDefinition.Data
     using System.Threading;
     using System.Xml;
 
-    using AddonLogger;
 
     /// <summary>
     /// Leaf segment whose children are fields. It has no bottom-up option, so its rule comes
@@ -23,7 +22,7 @@ namespace FormatDefinition.Data
             : base(name)
         {
             // The type code tells the base class and the UI which kinds of child are allowed.
-            this.m_type = (int)NodeTypes.SEGMENT;
+            this.m_type = (int)NodeType.NORMALSEG;
         }
 
         /// <summary>
@@ -32,7 +31,7 @@ namespace FormatDefinition.Data
         public NormalSegment(string name, int index)
             : base(name, index)
         {
-            this.m_type = (int)NodeTypes.SEGMENT;
+            this.m_type = (int)NodeType.NORMALSEG;
         }
 
         /// <summary>
@@ -43,7 +42,7 @@ namespace FormatDefinition.Data
         {
             try
             {
-                this.m_type = (int)NodeTypes.SEGMENT;
+                this.m_type = (int)NodeType.NORMALSEG;
 
                 if (e.SelectSingleNode("NodeID") != null)
                 {
@@ -199,17 +198,17 @@ namespace FormatDefinition.Data
             Node tmpNode = null;
             switch (nodeType)
             {
-                case (int)NodeTypes.FIELD:
+                case (int)NodeType.NORMALFLD:
                     // The child takes the current seed as its index, then the seed increments.
                     // Seed 5 gives index 5 and leaves the seed at 6.
                     tmpNode = new NormalField(this.Root.DefaultNameOfNormalField, this.m_seed++);
                     Node.Bind(this, tmpNode);
                     break;
-                case (int)NodeTypes.COMPLEX:
+                case (int)NodeType.CONFLD:
                     tmpNode = new ConditionalField(this.Root.DefaultNameOfConditionalField, this.m_seed++);
                     Node.Bind(this, tmpNode);
                     break;
-                case (int)NodeTypes.CALCULATED:
+                case (int)NodeType.TECHFLD:
                     tmpNode = new TechnicalField(this.Root.DefaultNameOfTechnicalField, this.m_seed++);
                     Node.Bind(this, tmpNode);
                     break;

@@ -8,7 +8,6 @@ namespace FormatDefinition.Data
     using System.Windows.Forms;
     using System.Xml;
 
-    using AddonLogger;
 
     /// <summary>
     /// Group node whose children are segments or nested groups. With bottom-up locating, its
@@ -36,7 +35,7 @@ namespace FormatDefinition.Data
             // Bottom-up is the default, so a fresh group's regex is built from its children rather
             // than from its own keyword, position or delimiter settings.
             this.LocatingOption = LocatingOptions.BOTTOMUP;
-            this.m_type = (int)NodeTypes.GROUP;
+            this.m_type = (int)NodeType.SEGGROUP;
         }
 
         /// <summary>
@@ -49,7 +48,7 @@ namespace FormatDefinition.Data
             this.m_isChildrenSequential = true;
 
             this.LocatingOption = LocatingOptions.BOTTOMUP;
-            this.m_type = (int)NodeTypes.GROUP;
+            this.m_type = (int)NodeType.SEGGROUP;
         }
 
         /// <summary>
@@ -61,7 +60,7 @@ namespace FormatDefinition.Data
         {
             try
             {
-                this.m_type = (int)NodeTypes.GROUP;
+                this.m_type = (int)NodeType.SEGGROUP;
                 if (e.SelectSingleNode("NodeID") != null)
                 {
                     this.NodeID = e.SelectSingleNode("NodeID").InnerText;
@@ -219,13 +218,13 @@ namespace FormatDefinition.Data
             Node tmpNode = null;
             switch (nodeType)
             {
-                case (int)NodeTypes.SEGMENT:
+                case (int)NodeType.NORMALSEG:
                     // The post-increment gives the child the current seed and then advances it.
                     // With seed 3 the child gets index 3 and the seed becomes 4.
                     tmpNode = new NormalSegment(this.Root.DefaultNameOfNormalSegment, this.m_seed++);
                     Node.Bind(this, tmpNode);
                     break;
-                case (int)NodeTypes.GROUP:
+                case (int)NodeType.SEGGROUP:
                     tmpNode = new SegmentGroup(this.Root.DefaultNameOfSegmentGroup, this.m_seed++);
                     Node.Bind(this, tmpNode);
                     break;

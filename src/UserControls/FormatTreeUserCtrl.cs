@@ -350,7 +350,7 @@ namespace FormatDefinition.UserControls
 							miDelete.Enabled = false;
 							break;
 
-						case NodeType.SEGMENT_GROUP:
+						case NodeType.SEGGROUP:
 							miAddSegGrp.Visible = true;
 							miAddSeg.Visible = true;
 							miAddFld.Visible = false;
@@ -360,7 +360,7 @@ namespace FormatDefinition.UserControls
 							miBar1.Visible = true;
 							break;
 
-						case NodeType.STANDARD_SEGMENT:
+						case NodeType.NORMALSEG:
 							miAddSegGrp.Visible = false;
 							miAddSeg.Visible = false;
 							miAddFld.Visible = true;
@@ -369,7 +369,7 @@ namespace FormatDefinition.UserControls
 							miBar1.Visible = true;
 							break;
 
-						case NodeType.STANDARD_FIELD:
+						case NodeType.NORMALFLD:
 							miAddSegGrp.Visible = false;
 							miAddSeg.Visible = false;
 							miAddFld.Visible = false;
@@ -379,7 +379,7 @@ namespace FormatDefinition.UserControls
 							miBar1.Visible = false;
 							break;
 
-						case NodeType.CALCULATED_FIELD:
+						case NodeType.TECHFLD:
 							miAddSegGrp.Visible = false;
 							miAddSeg.Visible = false;
 							miAddFld.Visible = false;
@@ -389,7 +389,7 @@ namespace FormatDefinition.UserControls
 							miBar1.Visible = false;
 							break;
 
-						case NodeType.CONDITIONAL_FIELD:
+						case NodeType.CONFLD:
 							miAddSegGrp.Visible = false;
 							miAddSeg.Visible = false;
 							miAddFld.Visible = false;
@@ -399,7 +399,7 @@ namespace FormatDefinition.UserControls
 							miBar1.Visible = true;
 							break;
 
-						case NodeType.RESULT_FIELD:
+						case NodeType.ATOMFLD:
 							miAddSegGrp.Visible = false;
 							miAddSeg.Visible = false;
 							miAddFld.Visible = false;
@@ -626,9 +626,9 @@ namespace FormatDefinition.UserControls
 
 			// The data node is created first; it chooses the default name that the new tree node
 			// shows.
-			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.SEGMENT_GROUP );
+			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.SEGGROUP );
 
-			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.SEGMENT_GROUP, NodeType.SEGMENT_GROUP );
+			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.SEGGROUP, NodeType.SEGGROUP );
 			tempNode.Tag = newNode;
 			tvFormatTree.SelectedNode.Nodes.Add( tempNode );
 
@@ -649,9 +649,9 @@ namespace FormatDefinition.UserControls
 			if( tvFormatTree.SelectedNode == tvFormatTree.Nodes[0] )
 				m_nodeInfoTabCtrl.SaveNodeInfo();
 
-			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.STANDARD_SEGMENT );
+			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.NORMALSEG );
 
-			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.STANDARD_SEGMENT, NodeType.STANDARD_SEGMENT );
+			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.NORMALSEG, NodeType.NORMALSEG );
 			tempNode.Tag = newNode;
 			tvFormatTree.SelectedNode.Nodes.Add( tempNode );
 
@@ -667,9 +667,9 @@ namespace FormatDefinition.UserControls
 			if( !m_nodeInfoTabCtrl.ValidateUserInput() )
 				return;
 
-			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.STANDARD_FIELD );
+			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.NORMALFLD );
 
-			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.STANDARD_FIELD, NodeType.STANDARD_FIELD );
+			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.NORMALFLD, NodeType.NORMALFLD );
 			tempNode.Tag = newNode;
 			tvFormatTree.SelectedNode.Nodes.Add( tempNode );
 
@@ -685,9 +685,9 @@ namespace FormatDefinition.UserControls
 			if( !m_nodeInfoTabCtrl.ValidateUserInput() )
 				return;
 
-			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.CALCULATED_FIELD );
+			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.TECHFLD );
 
-			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.CALCULATED_FIELD, NodeType.CALCULATED_FIELD );
+			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.TECHFLD, NodeType.TECHFLD );
 			tempNode.Tag = newNode;
 			tvFormatTree.SelectedNode.Nodes.Add( tempNode );
 
@@ -703,9 +703,9 @@ namespace FormatDefinition.UserControls
 			if( !m_nodeInfoTabCtrl.ValidateUserInput() )
 				return;
 
-			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.CONDITIONAL_FIELD );
+			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.CONFLD );
 
-			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.CONDITIONAL_FIELD, NodeType.CONDITIONAL_FIELD );
+			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.CONFLD, NodeType.CONFLD );
 			tempNode.Tag = newNode;
 			tvFormatTree.SelectedNode.Nodes.Add( tempNode );
 
@@ -721,9 +721,9 @@ namespace FormatDefinition.UserControls
 			if( !m_nodeInfoTabCtrl.ValidateUserInput() )
 				return;
 
-			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.RESULT_FIELD );
+			IData newNode = ( ( IData )tvFormatTree.SelectedNode.Tag ).AddChildNode( NodeType.ATOMFLD );
 
-			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.RESULT_FIELD, NodeType.RESULT_FIELD );
+			TreeNode tempNode = new TreeNode( newNode.Name, NodeType.ATOMFLD, NodeType.ATOMFLD );
 			tempNode.Tag = newNode;
 			tvFormatTree.SelectedNode.Nodes.Add( tempNode );
 

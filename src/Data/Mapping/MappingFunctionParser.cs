@@ -3,7 +3,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using FormatDefinition.Data;
-using FormatDefinition.Helpers;
 
 namespace FormatDefinition.Data.Mapping
 {
@@ -233,7 +232,7 @@ namespace FormatDefinition.Data.Mapping
     public static bool Validate(string strText, NormalNode node)
     {
       bool bIsValid = true;
-      Helpers.FormFDT form = (Startup.AllFDForms[Thread.CurrentThread.Name] as Helpers.FormFDT);
+      FormatDefinition.FormFDT form = (Startup.AllFDForms[Thread.CurrentThread.Name] as FormatDefinition.FormFDT);
 
       try
       {

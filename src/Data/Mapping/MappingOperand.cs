@@ -143,7 +143,7 @@ namespace FormatDefinition.Data.Mapping
                 IData nd = FormatDefinition.Data.Node.GetByNodeID(strPath);
                 // This check uses FormatStringIndex > 0, while GenerateMappingRuleBySingle uses >=
                 // 0.
-                if ( nd is Field && ((Field)nd).FieldDataType != FieldDataType.NONE && ((Field)nd).FormatStringIndex > 0)
+                if ( nd is Field && ((Field)nd).FieldDataType != FieldDataTypes.NONE && ((Field)nd).FormatStringIndex > 0)
                 {
                     Field f = (Field)nd;
 
