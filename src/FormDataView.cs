@@ -717,8 +717,44 @@ namespace FormatDefinition
             }
         }
 
+        /// <summary>
+        /// Adds the value of every calculated field to the conversion result: under each element
+        /// of the field's parent segment, an element named by the field's NodeID holds the number
+        /// of the referred node's elements, or the sum or the sum of absolute values of their
+        /// numbers. A value that is not a number throws.
+        /// </summary>
         private void Calculate()
         {
+            foreach (object o in m_frmFDT.FormatRoot.AllNodes.Values)
+            {
+                TechnicalField fld = o as TechnicalField;
+                if (fld == null || fld.ReferedNodeID == null || fld.ReferedNodeID.Length == 0
+                    || fld.CalculationType < CalculationType.SUM || fld.CalculationType > CalculationType.ABS_SUM)
+                {
+                    continue;
+                }
+                XmlNodeList referred = xmlCResult.GetElementsByTagName(fld.ReferedNodeID);
+                decimal value = 0;
+                if (fld.CalculationType == CalculationType.OCCURRENCE)
+                {
+                    value = referred.Count;
+                }
+                else
+                {
+                    foreach (XmlElement xe in referred)
+                    {
+                        decimal d = decimal.Parse(xe.InnerText, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+                        value += fld.CalculationType == CalculationType.ABS_SUM ? Math.Abs(d) : d;
+                    }
+                }
+                foreach (XmlElement xeParent in xmlCResult.GetElementsByTagName(fld.Parent.NodeID))
+                {
+                    XmlElement xeNew = xmlCResult.CreateElement(fld.NodeID);
+                    xeNew.SetAttribute("alias", fld.Name);
+                    xeNew.InnerText = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    xeParent.AppendChild(xeNew);
+                }
+            }
         }
 
         /// <summary>

@@ -1720,10 +1720,10 @@ namespace FormatDefinition
 		{
 			try
 			{
-				// The help file name is built from the language code. For example, "FR" gives
-				// Help_SBOFormatDefinition_FR.chm in the startup folder. If that file cannot be
-				// started, the English file is tried.
-				Process.Start(Application.StartupPath + "\\Help_SBOFormatDefinition_" + m_language + ".chm");
+				// The help file name is built from the two-letter code of the language. For example,
+				// "fr-FR" gives Help_SBOFormatDefinition_FR.chm in the startup folder. If that file
+				// cannot be started, the English file is tried.
+				Process.Start(HelpFilePath(m_language));
 			}
 			catch
 			{
@@ -1741,6 +1741,11 @@ namespace FormatDefinition
             
            
 		}
+
+        private static string HelpFilePath(string language)
+        {
+            return Application.StartupPath + "\\Help_SBOFormatDefinition_" + new System.Globalization.CultureInfo(language).TwoLetterISOLanguageName.ToUpper() + ".chm";
+        }
 
         /// <summary>
         /// This handler is bound to miTestMapping, which is hidden. It generates rules from

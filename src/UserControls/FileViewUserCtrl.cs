@@ -35,7 +35,10 @@ namespace FormatDefinition.UserControls
 		private ResourceManager m_resMngr;
 		private string m_text;
 		private string m_path;
-		private bool m_highlighted;
+		/// <summary>
+		/// The highlighted ranges, each {start, length} in the file text.
+		/// </summary>
+		private ArrayList m_highlighted = new ArrayList();
 		private bool m_busy;
 		private Form m_progressWindow;
 
@@ -135,7 +138,7 @@ namespace FormatDefinition.UserControls
 			this.btnBrowse.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
 			this.btnBrowse.Location = new System.Drawing.Point(304, 0);
 			this.btnBrowse.Name = "btnBrowse";
-			this.btnBrowse.Size = new System.Drawing.Size(72, 20);
+			this.btnBrowse.Size = new System.Drawing.Size(72, 23);
 			this.btnBrowse.TabIndex = 2;
 			this.btnBrowse.Text = "Browse";
 			this.btnBrowse.Click += new System.EventHandler(this.btnBrowse_Click);
@@ -262,7 +265,7 @@ namespace FormatDefinition.UserControls
 			EndProgress();
 			m_text = null;
 			m_path = null;
-			m_highlighted = false;
+			m_highlighted.Clear();
 			tboxPath.Text = "";
 			rtboxFile.Text = "";
 			m_frmFDT.ClearPositionInFilePreview();
@@ -307,7 +310,7 @@ namespace FormatDefinition.UserControls
 			{
 				m_text = EncodingUtil.ReadFile(path, codePage, m_frmFDT.FDResourceManager);
 				m_path = path;
-				m_highlighted = false;
+				m_highlighted.Clear();
 				tboxPath.Text = path;
 				rtboxFile.Text = m_text;
 			}
@@ -365,13 +368,9 @@ namespace FormatDefinition.UserControls
 			try
 			{
 				foreach (int[] range in ranges)
-				{
-					int start = ToControlOffset(range[0]);
-					rtboxFile.Select(start, ToControlOffset(range[0] + range[1]) - start);
-					rtboxFile.SelectionBackColor = s_highlightColor;
-				}
-				m_highlighted = ranges.Count > 0;
-				if (m_highlighted)
+					Paint(range, s_highlightColor);
+				m_highlighted = ranges;
+				if (ranges.Count > 0)
 				{
 					rtboxFile.Select(ToControlOffset(((int[])ranges[0])[0]), 0);
 					rtboxFile.ScrollToCaret();
@@ -385,14 +384,21 @@ namespace FormatDefinition.UserControls
 
 		private void ClearHighlight()
 		{
-			if (!m_highlighted)
+			if (m_highlighted.Count == 0)
 				return;
 			m_busy = true;
-			rtboxFile.SelectAll();
-			rtboxFile.SelectionBackColor = rtboxFile.BackColor;
+			foreach (int[] range in m_highlighted)
+				Paint(range, rtboxFile.BackColor);
 			rtboxFile.Select(0, 0);
-			m_highlighted = false;
+			m_highlighted = new ArrayList();
 			m_busy = false;
+		}
+
+		private void Paint(int[] range, Color color)
+		{
+			int start = ToControlOffset(range[0]);
+			rtboxFile.Select(start, ToControlOffset(range[0] + range[1]) - start);
+			rtboxFile.SelectionBackColor = color;
 		}
 
 		/// <summary>

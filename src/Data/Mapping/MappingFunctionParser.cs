@@ -82,8 +82,6 @@ namespace FormatDefinition.Data.Mapping
             if (iParen != iParen2)
               throw new MappingFunctionParseException(remainingText, fld, "Parenthesis not matched for function: ");
 
-            while (iNext < remainingText.Length && remainingText[iNext] == ' ') iNext++;
-
             // The argument text runs from the first '(' up to, but not including, the closing ')'
             // and any trailing spaces. For example, with `f(a)`, '(' is at 1 and iNext is 4, so
             // the length is 4-1-2=1, giving "a".

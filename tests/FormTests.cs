@@ -1,0 +1,187 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using System.Xml;
+using FormatDefinition.Data;
+using FormatDefinition.Data.Mapping;
+using FormatDefinition.UserControls;
+using Xunit;
+
+namespace FormatDefinition.Tests
+{
+	public class FormTests
+	{
+		static NormalNode Add(IData parent, int type, string manualRegex)
+		{
+			NormalNode node = (NormalNode)parent.AddChildNode(type);
+			node.LocatingOption = LocatingOptions.MANUAL;
+			node.ManualRegex = manualRegex;
+			return node;
+		}
+
+		[Fact]
+		public void FileViewHighlightsEachMatchOfTheSelectedField()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				NormalNode seg = Add(fdt.FormatRoot, NodeType.NORMALSEG, "ROW[^\\r\\n]*");
+				NormalNode fld = Add(seg, NodeType.NORMALFLD, "-?\\d+\\.\\d+");
+				fdt.FormatRoot.GenerateAllRegex();
+				FormatTreeUserCtrl tree = (FormatTreeUserCtrl)Ui.Get(fdt, "ucFormatTree");
+				TreeNode segNode = new TreeNode(seg.Name, NodeType.NORMALSEG, NodeType.NORMALSEG);
+				segNode.Tag = seg;
+				tree.TreeView.Nodes[0].Nodes.Add(segNode);
+				TreeNode fldNode = new TreeNode(fld.Name, NodeType.NORMALFLD, NodeType.NORMALFLD);
+				fldNode.Tag = fld;
+				segNode.Nodes.Add(fldNode);
+
+				string text = "HDR 1.0\r\nROW 10.5\r\nROW -2.75\r\n";
+				string path = Path.GetTempFileName();
+				File.WriteAllText(path, text);
+				FileViewUserCtrl view = (FileViewUserCtrl)Ui.Get(fdt, "ucFileView");
+				Ui.Call(view, "LoadFile", path, fdt.FormatRoot.Encoding);
+				File.Delete(path);
+				Assert.Equal(text, view.SampleBankStatement);
+
+				tree.TreeView.SelectedNode = fldNode;
+
+				ArrayList ranges = (ArrayList)Ui.Get(view, "m_highlighted");
+				Assert.Equal(2, ranges.Count);
+				Assert.Equal(new[] { text.IndexOf("10.5"), 4 }, (int[])ranges[0]);
+				Assert.Equal(new[] { text.IndexOf("-2.75"), 5 }, (int[])ranges[1]);
+				StatusBar status = (StatusBar)Ui.Get(fdt, "statusBar");
+				Assert.Equal("2 match(es) in the file", status.Panels[0].Text);
+			});
+		}
+
+		[Fact]
+		public void WelcomeNewCreatesAFormat()
+		{
+			Ui.Run(fdt =>
+			{
+				FormWelcome welcome = new FormWelcome(fdt, fdt.FDResourceManager);
+				Ui.Call(welcome, "btnOK_Click", null, EventArgs.Empty);
+				Assert.Equal(DialogResult.OK, welcome.DialogResult);
+				FormatTreeUserCtrl tree = (FormatTreeUserCtrl)Ui.Get(fdt, "ucFormatTree");
+				Assert.Single(tree.TreeView.Nodes);
+				Assert.Same(fdt.FormatRoot, tree.TreeView.Nodes[0].Tag);
+			});
+		}
+
+		[Fact]
+		public void ParametersOkChangesTheCompanyCurrencyAndCancelDoesNot()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				FormDataView fdv = new FormDataView(fdt, null, null);
+				fdv.ParameterCompanyCurrency = "EUR";
+				foreach (string button in new[] { "btnCancel", "btnOK" })
+				{
+					FormParameters f = new FormParameters();
+					f.Shown += delegate
+					{
+						((TextBox)Ui.Get(f, "tboxCompanyCurrency")).Text = "USD";
+						((Button)Ui.Get(f, button)).PerformClick();
+					};
+					f.ShowDialog(fdv);
+					Assert.Equal(button == "btnOK" ? "USD" : "EUR", fdv.ParameterCompanyCurrency);
+				}
+				fdv.Dispose();
+			});
+		}
+
+		[Fact]
+		public void PreviewComputesCalculatedFields()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				Root root = fdt.FormatRoot;
+				NormalSegment row = (NormalSegment)root.AddChildNode(NodeType.NORMALSEG);
+				row.LocatingOption = LocatingOptions.MANUAL;
+				row.ManualRegex = "ROW[^\\r\\n]*";
+				NormalField amount = (NormalField)row.AddChildNode(NodeType.NORMALFLD);
+				amount.LocatingOption = LocatingOptions.MANUAL;
+				amount.ManualRegex = "-?\\d+(\\.\\d+)?";
+				NormalSegment total = (NormalSegment)root.AddChildNode(NodeType.NORMALSEG);
+				total.LocatingOption = LocatingOptions.MANUAL;
+				total.ManualRegex = "TOT";
+				TechnicalField sum = (TechnicalField)total.AddChildNode(NodeType.TECHFLD);
+				sum.ReferedNodeID = amount.NodeID;
+				sum.CalculationType = CalculationType.SUM;
+				TechnicalField count = (TechnicalField)total.AddChildNode(NodeType.TECHFLD);
+				count.ReferedNodeID = amount.NodeID;
+				count.CalculationType = CalculationType.OCCURRENCE;
+				root.GenerateAllRegex();
+
+				string text = "ROW 10.5\r\nROW -2\r\nTOT\r\n";
+				FormDataView fdv = new FormDataView(fdt, text, null);
+				Ui.Call(fdv, "Convert", root, null, text, false, -1);
+				Ui.Call(fdv, "Calculate");
+				XmlDocument result = (XmlDocument)Ui.Get(fdv, "xmlCResult");
+				XmlNode tot = result.DocumentElement.SelectSingleNode(total.NodeID);
+				Assert.Equal("8.5", tot.SelectSingleNode(sum.NodeID).InnerText);
+				Assert.Equal("2", tot.SelectSingleNode(count.NodeID).InnerText);
+				Assert.Equal(sum.Name, ((XmlElement)tot.SelectSingleNode(sum.NodeID)).GetAttribute("alias"));
+
+				result.DocumentElement.SelectSingleNode(row.NodeID + "/" + amount.NodeID).InnerText = "ten";
+				Assert.ThrowsAny<Exception>(() => Ui.Call(fdv, "Calculate"));
+				fdv.Dispose();
+			});
+		}
+
+		[Fact]
+		public void EnglishClientFindsTheShippedHelpFile()
+		{
+			string path = (string)Ui.Call(typeof(FormFDT), "HelpFilePath", "en-US");
+			Assert.EndsWith("Help_SBOFormatDefinition_EN.chm", path);
+			Assert.True(File.Exists(path.Replace('\\', Path.DirectorySeparatorChar)));
+		}
+
+		[Fact]
+		public void PreviewFilterGivesTheThreeTables()
+		{
+			string mapped = "<BankStatements><BankStatement><AccountNumber>42</AccountNumber><Currency></Currency>"
+				+ "<Rows><BankStatementRow><Amount>5</Amount><Memo/>"
+				+ "<Payments><MultiPayment><PaymentAmount>5</PaymentAmount></MultiPayment></Payments>"
+				+ "</BankStatementRow></Rows></BankStatement></BankStatements>";
+			System.Xml.Xsl.XslCompiledTransform filter = new System.Xml.Xsl.XslCompiledTransform();
+			filter.Load(Path.Combine(Ui.ProgramFolder, "FilterAbstractElements.xslt"), System.Xml.Xsl.XsltSettings.Default, new XmlUrlResolver());
+			StringWriter sw = new StringWriter();
+			filter.Transform(XmlReader.Create(new StringReader(mapped)), null, sw);
+			System.Data.DataSet ds = new System.Data.DataSet();
+			ds.ReadXml(new StringReader(sw.ToString()));
+			Assert.Equal(new[] { "BankStatement", "BankStatementRow", "MultiPayment" },
+				new[] { ds.Tables[0].TableName, ds.Tables[1].TableName, ds.Tables[2].TableName });
+			Assert.Equal(3, ds.Tables.Count);
+			Assert.True(ds.Relations.Contains("BankStatement_BankStatementRow"));
+			Assert.True(ds.Relations.Contains("BankStatementRow_MultiPayment"));
+			Assert.False(ds.Tables["BankStatement"].Columns.Contains("Currency"));
+			Assert.Equal("42", ds.Tables["BankStatement"].Rows[0]["AccountNumber"]);
+		}
+
+		static IMappingUnit Parse(string text)
+		{
+			IMappingUnit mu = null;
+			MappingFunctionParser.Parse(text, ref mu, null);
+			return mu;
+		}
+
+		[Fact]
+		public void SpacesAfterTheClosingParenthesisAreIgnored()
+		{
+			MappingFunction plain = (MappingFunction)Parse("concat('a', substring('bc', 1))");
+			MappingFunction spaced = (MappingFunction)Parse("concat('a', substring('bc', 1))  ");
+			Assert.Equal(plain.Name, spaced.Name);
+			Assert.Equal(plain.MappingOperands.Count, spaced.MappingOperands.Count);
+			Assert.Equal(((MappingOperand)plain.MappingOperands.GetByIndex(0)).Value, ((MappingOperand)spaced.MappingOperands.GetByIndex(0)).Value);
+			Assert.Equal(2, ((MappingFunction)spaced.MappingOperands.GetByIndex(1)).MappingOperands.Count);
+			Assert.True(MappingFunctionParser.Validate("concat('a', 'b') ", null));
+		}
+	}
+}

@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using FormatDefinition.Data;
+using FormatDefinition.Data.Mapping;
+using Xunit;
+
+namespace FormatDefinition.Tests
+{
+	public class FormatTreeTests
+	{
+		/// <summary>A root holding a node of every kind, made as the add menus make them.</summary>
+		internal static IData[] NewTreeOfEveryKind(FormFDT fdt)
+		{
+			fdt.miNew_Click(null, EventArgs.Empty);
+			Root root = fdt.FormatRoot;
+			IData group = root.AddChildNode(NodeType.SEGGROUP);
+			IData seg = group.AddChildNode(NodeType.NORMALSEG);
+			IData fld = seg.AddChildNode(NodeType.NORMALFLD);
+			IData con = seg.AddChildNode(NodeType.CONFLD);
+			IData calc = seg.AddChildNode(NodeType.TECHFLD);
+			IData result = con.AddChildNode(NodeType.ATOMFLD);
+			return new IData[] { root, group, seg, fld, con, calc, result };
+		}
+
+		[Fact]
+		public void NodesHoldOnlyTheKindsTheAddMenusOffer()
+		{
+			Ui.Run(fdt =>
+			{
+				IData[] n = NewTreeOfEveryKind(fdt);
+				// root, group, segment, field, conditional, calculated, result
+				string[] expected = {
+					"0110000", "0110000", "0001110", "0000000", "0000001", "0000000", "0000000" };
+				for (int i = 0; i < n.Length; i++)
+				{
+					StringBuilder row = new StringBuilder();
+					foreach (IData child in n)
+						row.Append(Node.CanContain(n[i], child) ? '1' : '0');
+					Assert.Equal(expected[i], row.ToString());
+				}
+			});
+		}
+
+		[Fact]
+		public void NewFormatListsTheThreeTargetTables()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				Assert.Equal(new[] {
+					"BankStatements\\BankStatement",
+					"BankStatements\\BankStatement\\Rows\\BankStatementRow",
+					"BankStatements\\BankStatement\\Rows\\BankStatementRow\\Payments\\MultiPayment" },
+					fdt.FormatRoot.MappingTargetManager.GetTables().Cast<string>());
+				Assert.Contains("BankStatements\\BankStatement\\Rows\\BankStatementRow\\Amount",
+					fdt.FormatRoot.MappingTargetManager.GetFieldsInTable("BankStatements\\BankStatement\\Rows\\BankStatementRow").Cast<string>());
+			});
+		}
+
+		static string AsXml(IData node)
+		{
+			StringWriter sw = new StringWriter();
+			node.WriteAsXML(new XmlTextWriter(sw));
+			return sw.ToString();
+		}
+
+		[Fact]
+		public void SavedFormatOpensAsTheSameTree()
+		{
+			Ui.Run(fdt =>
+			{
+				IData[] n = NewTreeOfEveryKind(fdt);
+				Root root = (Root)n[0];
+				root.FormatCode = "MT940";
+				root.FileWithLines = true;
+				root.LineFeed = "\\r\\n";
+				((SegmentGroup)n[1]).LocatingOption = LocatingOptions.KEYWORD;
+				((SegmentGroup)n[1]).StartingKeyword = ":20:";
+				((NormalSegment)n[2]).LocatingOption = LocatingOptions.DELIMITER;
+				((NormalSegment)n[2]).Delimiter = ";";
+				((NormalSegment)n[2]).SplittingIndex = 2;
+				((NormalNode)n[3]).LocatingOption = LocatingOptions.POSITION;
+				((NormalNode)n[3]).Position = 3;
+				((NormalNode)n[3]).LengthWhenPosition = 8;
+				((NormalNode)n[4]).LocatingOption = LocatingOptions.MANUAL;
+				((NormalNode)n[4]).ManualRegex = "[CD]";
+				((TechnicalField)n[5]).ReferedNodeID = n[3].NodeID;
+				((TechnicalField)n[5]).CalculationType = CalculationType.SUM;
+				((Field)n[6]).HasMapping = true;
+				((Field)n[6]).MappingTargetTable = "BankStatementRow";
+				((Field)n[6]).MappingTargetField = "DebitCredit";
+				((Field)n[6]).MappingMethod = "'D'";
+				string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bfp");
+				try
+				{
+					root.SaveFormatTree(path);
+					IData loaded = Root.LoadFormatTreeFromXML(path);
+					Assert.NotNull(loaded);
+					Assert.Equal(AsXml(root), AsXml(loaded));
+				}
+				finally
+				{
+					File.Delete(path);
+				}
+			});
+		}
+	}
+}

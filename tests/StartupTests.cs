@@ -1,0 +1,71 @@
+using System;
+using System.Threading;
+using SAPbouiCOM;
+using Xunit;
+
+namespace FormatDefinition.Tests
+{
+	/// <summary>
+	/// Starts the add-on once, as the host starts it, against the host client stand-in.
+	/// </summary>
+	public class StartupTests
+	{
+		static readonly object s_lock = new object();
+		static SAPbouiCOM.Application s_app;
+
+		static SAPbouiCOM.Application StartAddOn()
+		{
+			lock (s_lock)
+			{
+				if (s_app != null)
+					return s_app;
+				Thread main = new Thread(() => Ui.Call(typeof(Startup), "Main"));
+				main.IsBackground = true;
+				main.SetApartmentState(ApartmentState.STA);
+				main.Start();
+				for (int i = 0; i < 300 && s_app == null; i++)
+				{
+					Thread.Sleep(100);
+					s_app = (SAPbouiCOM.Application)Ui.Get(typeof(Startup), "SBO_Application");
+				}
+				Thread.Sleep(500);
+				return s_app;
+			}
+		}
+
+		[Fact]
+		public void MenuEntryOpensAWindowOnItsOwnThread()
+		{
+			SAPbouiCOM.Application app = StartAddOn();
+			int before = Startup.AllFDForms.Count;
+			app.ActivateMenuItem("FDSubMenu");
+			FormFDT opened = null;
+			for (int i = 0; i < 300 && opened == null; i++)
+			{
+				Thread.Sleep(100);
+				lock (Startup.AllFDForms.SyncRoot)
+					foreach (object o in Startup.AllFDForms.Values)
+						if (Startup.AllFDForms.Count > before && ((FormFDT)o).IsHandleCreated && !((FormFDT)o).IsDisposed)
+							opened = (FormFDT)o;
+			}
+			Assert.NotNull(opened);
+			Assert.Equal(before + 1, Startup.AllFDForms.Count);
+			// The window waits in its welcome dialog: close both on the window's thread.
+			opened.Invoke((System.Windows.Forms.MethodInvoker)(() => Ui.CloseWelcome()));
+			for (int i = 0; i < 100 && !opened.Visible; i++)
+				Thread.Sleep(100);
+			opened.Invoke((System.Windows.Forms.MethodInvoker)(() => opened.Close()));
+		}
+
+		[Fact]
+		public void LanguageChangeRebuildsTheEntry()
+		{
+			SAPbouiCOM.Application app = StartAddOn();
+			SAPbouiCOM.MenuItem before = app.Menus.Item("FDSubMenu");
+			app.SetLanguage(BoLanguages.ln_German);
+			Assert.Equal(BoLanguages.ln_German, app.Language);
+			Assert.True(app.Menus.Item("4864").SubMenus.Exists("FDSubMenu"));
+			Assert.NotSame(before, app.Menus.Item("FDSubMenu"));
+		}
+	}
+}
