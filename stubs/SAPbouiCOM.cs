@@ -3,6 +3,7 @@
 // parent menu "4864" and what the add-on adds under it, a language picker and the menu and
 // application events. No licensing: the add-on identifier is only stored.
 using System;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace SAPbouiCOM
@@ -150,6 +151,8 @@ namespace SAPbouiCOM
 	public class Application
 	{
 		private readonly Form m_window;
+		private readonly Thread m_hostThread;
+		private bool m_pumping;
 
 		public Menus Menus { get; private set; }
 
@@ -166,24 +169,49 @@ namespace SAPbouiCOM
 			Menus = new Menus(mainMenu, this);
 			Menus.Register("4864", new System.Windows.Forms.MenuItem("&Tools"));
 
-			ComboBox languages = new ComboBox();
-			languages.DropDownStyle = ComboBoxStyle.DropDownList;
-			languages.Dock = DockStyle.Top;
-			languages.Items.AddRange(Enum.GetNames(typeof(BoLanguages)));
-			languages.SelectedIndex = 0;
-			languages.SelectedIndexChanged += delegate { SetLanguage((BoLanguages)Enum.Parse(typeof(BoLanguages), (string)languages.SelectedItem)); };
 			Label label = new Label();
-			label.Text = "Client language:";
-			label.Dock = DockStyle.Top;
+			label.Dock = DockStyle.Fill;
+			System.Windows.Forms.MenuItem languages = new System.Windows.Forms.MenuItem("&Language");
+			foreach (BoLanguages language in Enum.GetValues(typeof(BoLanguages)))
+			{
+				BoLanguages chosen = language;
+				languages.MenuItems.Add(language.ToString(), delegate
+				{
+					SetLanguage(chosen);
+					label.Text = "Client language: " + Language;
+				});
+			}
+			mainMenu.MenuItems.Add(languages);
+			label.Text = "Client language: " + Language;
 
 			m_window = new Form();
 			m_window.Text = "Host client stand-in";
 			m_window.Menu = mainMenu;
-			m_window.ClientSize = new System.Drawing.Size(320, 80);
-			m_window.Controls.Add(languages);
+			m_window.ClientSize = new System.Drawing.Size(320, 40);
 			m_window.Controls.Add(label);
 			m_window.FormClosed += delegate { RaiseAppEvent(BoAppEventTypes.aet_ShutDown); };
 			m_window.Show();
+
+			m_hostThread = Thread.CurrentThread;
+			System.Windows.Forms.Application.Idle += PumpHostMessages;
+		}
+
+		/// <summary>
+		/// Mono's X11 driver lets any thread that waits for events take every event of the display;
+		/// a window that scrolls on another thread then waits forever for the event this thread
+		/// took. So the host's thread never waits for events: it handles its own every 20 ms.
+		/// </summary>
+		private void PumpHostMessages(object sender, EventArgs e)
+		{
+			if (Thread.CurrentThread != m_hostThread || m_pumping)
+				return;
+			m_pumping = true;
+			while (!m_window.IsDisposed)
+			{
+				System.Windows.Forms.Application.DoEvents();
+				Thread.Sleep(20);
+			}
+			m_pumping = false;
 		}
 
 		public object CreateObject(BoCreatableObjectType type)
