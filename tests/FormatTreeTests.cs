@@ -90,8 +90,8 @@ namespace FormatDefinition.Tests
 				((TechnicalField)n[5]).ReferedNodeID = n[3].NodeID;
 				((TechnicalField)n[5]).CalculationType = CalculationType.SUM;
 				((Field)n[6]).HasMapping = true;
-				((Field)n[6]).MappingTargetTable = "BankStatementRow";
-				((Field)n[6]).MappingTargetField = "DebitCredit";
+				((Field)n[6]).MappingTargetTable = "BankStatements\\BankStatement\\Rows\\BankStatementRow";
+				((Field)n[6]).MappingTargetField = "BankStatements\\BankStatement\\Rows\\BankStatementRow\\DebitCredit";
 				((Field)n[6]).MappingMethod = "'D'";
 				string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bfp");
 				try

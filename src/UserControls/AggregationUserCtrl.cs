@@ -152,6 +152,8 @@ namespace FormatDefinition.UserControls
 			dgTs.AllowSorting = false;
 			dgTs.PreferredRowHeight = 20;
 
+			// The style of the node shown before goes first: a grid holds one style per mapping name.
+			dgAggregate.TableStyles.Clear();
 			dgAggregate.TableStyles.Add(dgTs);
 		}
 		

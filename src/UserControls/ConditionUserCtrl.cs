@@ -241,6 +241,8 @@ namespace FormatDefinition.UserControls
 			cTable.AlternatingBackColor = cTable.BackColor;
 			cTable.GridLineColor = Color.FromArgb(239, 235, 222);
 			cTable.AllowSorting = false;
+			// The style of the node shown before goes first: a grid holds one style per mapping name.
+			dgConditons.TableStyles.Clear();
 			dgConditons.TableStyles.Add(cTable);
 		}
 		public bool SaveData(ref Data.NormalNode node)

@@ -368,7 +368,7 @@ namespace FormatDefinition.UserControls
 			try
 			{
 				foreach (int[] range in ranges)
-					Paint(range, s_highlightColor);
+					Paint(range, s_highlightColor, Color.Red);
 				m_highlighted = ranges;
 				if (ranges.Count > 0)
 				{
@@ -388,17 +388,21 @@ namespace FormatDefinition.UserControls
 				return;
 			m_busy = true;
 			foreach (int[] range in m_highlighted)
-				Paint(range, rtboxFile.BackColor);
+				Paint(range, rtboxFile.BackColor, rtboxFile.ForeColor);
 			rtboxFile.Select(0, 0);
 			m_highlighted = new ArrayList();
 			m_busy = false;
 		}
 
-		private void Paint(int[] range, Color color)
+		/// <summary>
+		/// Colours a range's background and text; Mono's RichTextBox shows only the text colour.
+		/// </summary>
+		private void Paint(int[] range, Color back, Color fore)
 		{
 			int start = ToControlOffset(range[0]);
 			rtboxFile.Select(start, ToControlOffset(range[0] + range[1]) - start);
-			rtboxFile.SelectionBackColor = color;
+			rtboxFile.SelectionBackColor = back;
+			rtboxFile.SelectionColor = fore;
 		}
 
 		/// <summary>
