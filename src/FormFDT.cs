@@ -1744,7 +1744,7 @@ namespace FormatDefinition
 
         private static string HelpFilePath(string language)
         {
-            return Application.StartupPath + "\\Help_SBOFormatDefinition_" + new System.Globalization.CultureInfo(language).TwoLetterISOLanguageName.ToUpper() + ".chm";
+            return Path.Combine(Application.StartupPath, "Help_SBOFormatDefinition_" + new System.Globalization.CultureInfo(language).TwoLetterISOLanguageName.ToUpper() + ".chm");
         }
 
         /// <summary>

@@ -140,7 +140,7 @@ namespace FormatDefinition.Tests
 		{
 			string path = (string)Ui.Call(typeof(FormFDT), "HelpFilePath", "en-US");
 			Assert.EndsWith("Help_SBOFormatDefinition_EN.chm", path);
-			Assert.True(File.Exists(path.Replace('\\', Path.DirectorySeparatorChar)));
+			Assert.True(File.Exists(path));
 		}
 
 		[Fact]
