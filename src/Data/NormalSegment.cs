@@ -7,7 +7,6 @@ namespace FormatDefinition.Data
     using System.Threading;
     using System.Xml;
 
-
     /// <summary>
     /// Leaf segment whose children are fields. It has no bottom-up option, so its rule comes
     /// entirely from its own locating settings.

@@ -8,7 +8,6 @@ namespace FormatDefinition.Data
     using System.Windows.Forms;
     using System.Xml;
 
-
     /// <summary>
     /// Group node whose children are segments or nested groups. With bottom-up locating, its
     /// conversion rule is assembled from the rules of its children.

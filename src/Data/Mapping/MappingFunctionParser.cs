@@ -87,8 +87,8 @@ namespace FormatDefinition.Data.Mapping
             // the length is 4-1-2=1, giving "a".
             string args = remainingText.Substring(remainingText.IndexOf("(") + 1, (iNext - remainingText.IndexOf("(") - 2));
 
-            // Advances past the name, the parentheses and the arguments. Any trailing spaces
-            // skipped above are not counted, so the next pass starts on them.
+            // Advances past the name, the parentheses and the arguments. Trailing spaces are not
+            // counted, so the next pass starts on them.
             index += fName.Length + args.Length + 2;
             
             if (funcMatch.Index == 1) index++;
