@@ -50,11 +50,22 @@ namespace FormatDefinition.Tests
 			}
 			Assert.NotNull(opened);
 			Assert.Equal(before + 1, Startup.AllFDForms.Count);
-			// The window waits in its welcome dialog: close both on the window's thread.
-			opened.Invoke((System.Windows.Forms.MethodInvoker)(() => Ui.CloseWelcome()));
-			for (int i = 0; i < 100 && !opened.Visible; i++)
+			// The window waits in its welcome dialog: close it, then the window, so that its thread ends.
+			FormWelcome welcome = null;
+			for (int i = 0; i < 100 && welcome == null; i++)
+			{
+				Thread.Sleep(100);
+				foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms)
+					if (f is FormWelcome)
+						welcome = (FormWelcome)f;
+			}
+			welcome.Invoke((System.Windows.Forms.MethodInvoker)(() => welcome.Close()));
+			for (int i = 0; i < 100 && welcome.Visible; i++)
 				Thread.Sleep(100);
 			opened.Invoke((System.Windows.Forms.MethodInvoker)(() => opened.Close()));
+			for (int i = 0; i < 100 && !opened.IsDisposed; i++)
+				Thread.Sleep(100);
+			Assert.True(opened.IsDisposed);
 		}
 
 		[Fact]
