@@ -88,6 +88,19 @@ namespace SAPbouiCOM
 		/// <summary>Finds a menu entry by its UID anywhere below this collection.</summary>
 		public MenuItem Item(string uid)
 		{
+			MenuItem found = Find(uid);
+			if (found == null)
+				throw new ArgumentException("Menu " + uid + " does not exist.");
+			return found;
+		}
+
+		public bool Exists(string uid)
+		{
+			return Find(uid) != null;
+		}
+
+		private MenuItem Find(string uid)
+		{
 			if (m_items.Contains(uid))
 				return (MenuItem)m_items[uid];
 			foreach (MenuItem item in m_items.Values)
@@ -96,24 +109,7 @@ namespace SAPbouiCOM
 				if (found != null)
 					return found;
 			}
-			throw new ArgumentException("Menu " + uid + " does not exist.");
-		}
-
-		internal MenuItem Find(string uid)
-		{
-			return Exists(uid) ? Item(uid) : null;
-		}
-
-		public bool Exists(string uid)
-		{
-			if (m_items.Contains(uid))
-				return true;
-			foreach (MenuItem item in m_items.Values)
-			{
-				if (item.SubMenus.Exists(uid))
-					return true;
-			}
-			return false;
+			return null;
 		}
 
 		public MenuItem AddEx(MenuCreationParams creationParams)
