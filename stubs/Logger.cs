@@ -13,13 +13,13 @@ namespace SAPB1.Addon
 
 		private Logger()
 		{
-			// The same folder FormDataView builds for its temporary files.
+			// A folder named after the add-on in the temporary folder.
 			string tempDir = Environment.GetEnvironmentVariable("temp");
 			if (tempDir == null || tempDir.Length == 0)
 			{
 				tempDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)).Parent.FullName + "\\temp";
 			}
-			tempDir += @"\SAP Business One Log\FormatDefinition";
+			tempDir += @"\FormatDefinition";
 			Directory.CreateDirectory(tempDir);
 			m_path = tempDir + "\\FormatDefinition.log";
 		}
