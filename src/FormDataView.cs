@@ -113,6 +113,11 @@ namespace FormatDefinition
             ts1.MappingName = "BankStatement";
             dgData.TableStyles.Clear();
             dgData.TableStyles.Add(ts1);
+            // Mono's DataGrid.NavigateTo throws at the next paint when it switches to a style of
+            // the child table (it binds the style before it builds the rows), so under Mono the
+            // child tables keep the BankStatement style and get none of their own.
+            if (Type.GetType("Mono.Runtime") != null)
+                return;
 
             DataGridTableStyle ts2 = new DataGridTableStyle();
             ts2.SelectionBackColor = Color.FromArgb(255, 207, 49);
@@ -386,8 +391,9 @@ namespace FormatDefinition
                     Calculate();
                     Map();
                     // Map rebinds the grid to the top level, so Back starts disabled and Details
-                    // enabled.
+                    // enabled, in the buttons and the context menu alike.
                     btnBack.Enabled = false; btnDetails.Enabled = true;
+                    miBack.Enabled = false; miDetails.Enabled = true;
                 }
                 catch (Exception err)
                 {

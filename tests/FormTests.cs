@@ -136,6 +136,62 @@ namespace FormatDefinition.Tests
 		}
 
 		[Fact]
+		public void PreviewDetailsShowsTheStatementRowsAndBackReturns()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				IMappingTargetManager targets = fdt.FormatRoot.MappingTargetManager;
+				string statement = "BankStatements\\BankStatement", rows = statement + "\\Rows\\BankStatementRow";
+				Func<IData, string, string, string, NormalNode> mapped = (parent, regex, table, field) =>
+				{
+					NormalNode node = Add(parent, field == null ? NodeType.NORMALSEG : NodeType.NORMALFLD, regex);
+					node.HasMapping = true;
+					if (field == null)
+					{
+						Segment seg = (Segment)node;
+						Assert.True(targets.BuildMappingStructure(ref seg, table));
+						return node;
+					}
+					Field fld = (Field)node;
+					fld.MappingTargetTable = table;
+					fld.MappingTargetField = table + "\\" + field;
+					Assert.True(targets.BuildMappingStructure(ref fld, table, fld.MappingTargetField));
+					return node;
+				};
+				mapped(mapped(fdt.FormatRoot, "HDR[^\\r\\n]*", statement, null), "\\d+", statement, "AccountNumber");
+				NormalSegment row = (NormalSegment)mapped(fdt.FormatRoot, "ROW[^\\r\\n]*", rows, null);
+				row.IsRepetitive = true;
+				mapped(row, "-?\\d+\\.\\d+", rows, "Amount");
+				fdt.FormatRoot.GenerateAllRegex();
+
+				FormDataView fdv = new FormDataView(fdt, "HDR 42\r\nROW 10.5\r\nROW -2.75\r\n", null);
+				fdv.Show();
+				Application.DoEvents();
+				DataGrid grid = (DataGrid)Ui.Get(fdv, "dgData");
+				Func<string> shown = () =>
+				{
+					CurrencyManager cm = (CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember];
+					string[] values = new string[cm.Count];
+					for (int i = 0; i < cm.Count; i++)
+						values[i] = (string)((System.Data.DataRowView)cm.List[i]).Row[grid.DataMember.EndsWith("Row") ? "Amount" : "AccountNumber"];
+					return string.Join(",", values);
+				};
+				Assert.Equal("42", shown());
+				((Button)Ui.Get(fdv, "btnDetails")).PerformClick();
+				Application.DoEvents();
+				grid.Refresh();
+				Assert.Equal("10.5,-2.75", shown());
+				Assert.True(((MenuItem)Ui.Get(fdv, "miBack")).Enabled);
+				((MenuItem)Ui.Get(fdv, "miBack")).PerformClick();
+				Application.DoEvents();
+				Assert.Equal("42", shown());
+				Assert.False(((Button)Ui.Get(fdv, "btnBack")).Enabled);
+				fdv.Dispose();
+			});
+		}
+
+		[Fact]
 		public void EnglishClientFindsTheShippedHelpFile()
 		{
 			string path = (string)Ui.Call(typeof(FormFDT), "HelpFilePath", "en-US");

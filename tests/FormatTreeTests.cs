@@ -2,9 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using System.Xml;
 using FormatDefinition.Data;
 using FormatDefinition.Data.Mapping;
+using FormatDefinition.UserControls;
 using Xunit;
 
 namespace FormatDefinition.Tests
@@ -57,6 +59,48 @@ namespace FormatDefinition.Tests
 					fdt.FormatRoot.MappingTargetManager.GetTables().Cast<string>());
 				Assert.Contains("BankStatements\\BankStatement\\Rows\\BankStatementRow\\Amount",
 					fdt.FormatRoot.MappingTargetManager.GetFieldsInTable("BankStatements\\BankStatement\\Rows\\BankStatementRow").Cast<string>());
+			});
+		}
+
+		[Fact]
+		public void NodeTabsKeepEveryPageWhenTheNodeChanges()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				TreeView tree = ((FormatTreeUserCtrl)Ui.Get(fdt, "ucFormatTree")).TreeView;
+				object tabs = Ui.Get(fdt, "ucNodeInfoTabCtrl");
+				TabControl tabctrl = (TabControl)Ui.Get(tabs, "tabctrl");
+				Func<string> pages = () => string.Join(",", tabctrl.TabPages.Cast<TabPage>().Select(p => p.Name.Substring(2)));
+				Action<string> click = item => { ((MenuItem)Ui.Get(fdt, item)).PerformClick(); Application.DoEvents(); };
+				tree.SelectedNode = tree.Nodes[0];
+				Action<string, string> locate = (attributes, regex) =>
+				{
+					object attr = Ui.Get(tabs, attributes);
+					System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+					attr.GetType().GetProperty("LocatingOption", flags).SetValue(attr, LocatingOptions.MANUAL);
+					TextBox box = (TextBox)Ui.Get(attr, "txtboxRegex");
+					box.Focus();
+					box.Text = regex;
+					Application.DoEvents();
+				};
+				click("miAddSeg");
+				TreeNode seg = tree.SelectedNode;
+				locate("ucNormSegAttr", "ROW");
+				click("miAddTechFld");
+				Assert.Equal("General,Aggregation,Conditions,Mapping", pages());
+				tree.SelectedNode = seg;
+				Assert.Equal("General,Attributes,Conditions,Mapping", pages());
+
+				click("miAddConFld");
+				tabctrl.SelectedTab = (TabPage)Ui.Get(tabs, "tpAttributes");
+				locate("ucNormFldAttr", "[CD]");
+				click("miAddAtomFld");
+				Assert.Equal("General,Conditions,Mapping", pages());
+				Assert.Equal(NodeType.ATOMFLD, tree.SelectedNode.ImageIndex);
+				tree.SelectedNode = seg;
+				Application.DoEvents();
+				Assert.Equal("General,Attributes,Conditions,Mapping", pages());
 			});
 		}
 

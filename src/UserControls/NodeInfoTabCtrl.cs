@@ -377,6 +377,10 @@ namespace FormatDefinition.UserControls
 				// The current tab is kept so the same tab can be reselected after the page set
 				// changes. If it was removed, General is selected instead.
 				TabPage selectedTab = tabctrl.SelectedTab;
+				// General, which is never removed, is selected while the pages change: Mono keeps
+				// the old selected index when the selected page is removed, and its next focus
+				// messages then ask for a tab past the end and throw.
+				tabctrl.SelectedTab = tpGeneral;
 				// The tree image index encodes the node kind: 0 root, 1 segment group, 2 normal
 				// segment, 3 normal field, 4 conditional field, 5 atom field, 6 technical field.
 				// The Tag cast in each case depends on this mapping.
@@ -1053,18 +1057,15 @@ namespace FormatDefinition.UserControls
 		}
 
 		/// <summary>
-		/// Reorders tabs by swapping pages in place, never by removing them, so General goes to 0,
-		/// Attributes or Aggregation to 1, Conditions to 1 (2 with mapping), and Validation and
-		/// Mapping to the end. Each swap moves whichever page held the target slot into the slot
-		/// that was freed.
+		/// Reorders tabs by swapping pages, so General goes to 0, Attributes or Aggregation to 1,
+		/// Conditions to 1 (2 with mapping), and Validation and Mapping to the end. Each swap moves
+		/// whichever page held the target slot into the slot that was freed.
 		/// </summary>
 		private void SortTabpages()
 		{
 			if(tabctrl.TabPages.IndexOf(tpGeneral) != 0)
 			{				
-				TabPage tp = tabctrl.TabPages[0];
-				tabctrl.TabPages[tabctrl.TabPages.IndexOf(tpGeneral)] = tp;
-				tabctrl.TabPages[0] = tpGeneral;
+				SwapTabpages(tabctrl.TabPages.IndexOf(tpGeneral), 0);
 			}
 
 			if (tabctrl.TabPages.Contains(tpAttributes))
@@ -1072,9 +1073,7 @@ namespace FormatDefinition.UserControls
 				int nAttrIndex = tabctrl.TabPages.IndexOf(tpAttributes);
 				if (nAttrIndex != 1)
 				{
-					TabPage tp = tabctrl.TabPages[1];
-					tabctrl.TabPages[nAttrIndex] = tp;
-					tabctrl.TabPages[1] = tpAttributes;
+					SwapTabpages(nAttrIndex, 1);
 				}			
 			}
 
@@ -1085,9 +1084,7 @@ namespace FormatDefinition.UserControls
 				int nAggregationIndex = tabctrl.TabPages.IndexOf(tpAggregation);
 				if (nAggregationIndex != 1)
 				{
-					TabPage tp = tabctrl.TabPages[1];
-					tabctrl.TabPages[nAggregationIndex] = tp;
-					tabctrl.TabPages[1] = tpAggregation;
+					SwapTabpages(nAggregationIndex, 1);
 				}			
 			}
 
@@ -1102,9 +1099,7 @@ namespace FormatDefinition.UserControls
 				int nCondIndex = tabctrl.TabPages.IndexOf(tpConditions);
 				if (nCondIndex != nConditionIndex)
 				{
-					TabPage tp = tabctrl.TabPages[nConditionIndex];
-					tabctrl.TabPages[nCondIndex] = tp;
-					tabctrl.TabPages[nConditionIndex] = tpConditions;
+					SwapTabpages(nCondIndex, nConditionIndex);
 				}			
 			}
 
@@ -1117,8 +1112,7 @@ namespace FormatDefinition.UserControls
 					// Validation takes the last slot and the page that held it moves to
 					// Validation's old index. Example: with 4 pages and Validation at 1, the page
 					// at 3 goes to 1 and Validation goes to 3.
-					tabctrl.TabPages[nValidationIndex] = tabctrl.TabPages[nTabCount];
-                    tabctrl.TabPages[nTabCount] = tpValidation;
+					SwapTabpages(nValidationIndex, nTabCount);
 				}
 
                 // When Validation is present, Mapping goes to the slot just before it, so Mapping
@@ -1129,8 +1123,7 @@ namespace FormatDefinition.UserControls
                     nTabCount--;
                     if (nValidationIndex != nTabCount)
                     {
-                        tabctrl.TabPages[nValidationIndex] = tabctrl.TabPages[nTabCount];
-                        tabctrl.TabPages[nTabCount] = tpMapping;
+                        SwapTabpages(nValidationIndex, nTabCount);
                         // Nothing follows inside the method, so returning here ends the sort the
                         // same way as falling through.
                         return;
@@ -1143,10 +1136,26 @@ namespace FormatDefinition.UserControls
                 int nTabCount = tabctrl.TabPages.Count - 1;
                 if (nMappingIndex != nTabCount)
                 {
-                    tabctrl.TabPages[nMappingIndex] = tabctrl.TabPages[nTabCount];
-                    tabctrl.TabPages[nTabCount] = tpMapping;
+                    SwapTabpages(nMappingIndex, nTabCount);
                 }
 			}
+		}
+
+		/// <summary>
+		/// Swaps the pages at two indexes by removing and inserting them. Mono's TabPages[i] = page
+		/// setter does not replace slot i as .NET does: it removes the page at i and moves page
+		/// there, so a swap through the indexer loses a page.
+		/// </summary>
+		private void SwapTabpages(int nIndex1, int nIndex2)
+		{
+			int nLow = Math.Min(nIndex1, nIndex2);
+			int nHigh = Math.Max(nIndex1, nIndex2);
+			TabPage tpLow = tabctrl.TabPages[nLow];
+			TabPage tpHigh = tabctrl.TabPages[nHigh];
+			tabctrl.TabPages.Remove(tpHigh);
+			tabctrl.TabPages.Remove(tpLow);
+			tabctrl.TabPages.Insert(nLow, tpHigh);
+			tabctrl.TabPages.Insert(nHigh, tpLow);
 		}
 
 		public void DeleteCondition()
