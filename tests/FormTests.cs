@@ -192,6 +192,39 @@ namespace FormatDefinition.Tests
 		}
 
 		[Fact]
+		public void SymbolsGoIntoTheFocusedTextBoxAsText()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				object tabs = Ui.Get(fdt, "ucNodeInfoTabCtrl");
+				((TabControl)Ui.Get(tabs, "tabctrl")).SelectedTab = (TabPage)Ui.Get(tabs, "tpAttributes");
+				object fileSetting = Ui.Get(tabs, "ucFileSetting");
+				((CheckBox)Ui.Get(fileSetting, "chkboxFileWithLines")).Checked = true;
+				TextBox lineFeed = (TextBox)Ui.Get(fileSetting, "txtLineFeed");
+				Application.DoEvents();
+				lineFeed.Text = "ab";
+				lineFeed.SelectionStart = 1;
+				foreach (string item in new[] { "miCr", "miLf", "miTab", "miBackslash" })
+					((MenuItem)Ui.Get(fdt, item)).PerformClick();
+				Assert.Equal("a\\rb\\n\\t\\\\", lineFeed.Text);
+			});
+		}
+
+		[Fact]
+		public void AboutShowsTheNameAndVersion()
+		{
+			Ui.Run(fdt =>
+			{
+				string text = null;
+				Ui.Answer("FormAbout", DialogResult.OK, f => text = ((Label)Ui.Get(f, "lblName")).Text + " " + ((Label)Ui.Get(f, "lblVersion")).Text);
+				((MenuItem)Ui.Get(fdt, "miAbout")).PerformClick();
+				Assert.StartsWith("Format Definition ", text);
+				Assert.EndsWith(typeof(FormFDT).Assembly.GetName().Version.ToString(), text);
+			});
+		}
+
+		[Fact]
 		public void EnglishClientFindsTheShippedHelpFile()
 		{
 			string path = (string)Ui.Call(typeof(FormFDT), "HelpFilePath", "en-US");

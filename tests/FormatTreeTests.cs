@@ -104,6 +104,56 @@ namespace FormatDefinition.Tests
 			});
 		}
 
+		[Fact]
+		public void EditMenuCopiesMovesAndDeletesTreeNodes()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				Func<IData, int, NormalNode> add = (parent, type) =>
+				{
+					NormalNode node = (NormalNode)parent.AddChildNode(type);
+					node.LocatingOption = LocatingOptions.MANUAL;
+					node.ManualRegex = "A";
+					return node;
+				};
+				add(add(fdt.FormatRoot, NodeType.NORMALSEG), NodeType.NORMALFLD);
+				add(fdt.FormatRoot, NodeType.NORMALSEG);
+				fdt.FormatRoot.FormatCode = "EDIT";
+				string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bfp");
+				fdt.FormatRoot.SaveFormatTree(path);
+				FormatTreeUserCtrl ctrl = (FormatTreeUserCtrl)Ui.Get(fdt, "ucFormatTree");
+				Assert.True(ctrl.OpenFormatTree(path));
+				File.Delete(path);
+				TreeView tree = ctrl.TreeView;
+				TreeNode seg1 = tree.Nodes[0].Nodes[0], seg2 = tree.Nodes[0].Nodes[1];
+				Action<TreeNode, string> edit = (node, item) =>
+				{
+					tree.SelectedNode = node;
+					tree.Focus();
+					Application.DoEvents();
+					((MenuItem)Ui.Get(fdt, item)).PerformClick();
+				};
+				Func<TreeNode, string> children = node => node.Nodes.Count + "/" + ((IData)node.Tag).ChildList.Count;
+
+				edit(seg1.Nodes[0], "miCopy");
+				edit(seg2, "miPaste");
+				Assert.Equal("1/1", children(seg1));
+				Assert.Equal("1/1", children(seg2));
+				Assert.NotSame(seg1.Nodes[0].Tag, seg2.Nodes[0].Tag);
+
+				edit(seg1.Nodes[0], "miCut");
+				edit(seg2, "miPaste");
+				Assert.Equal("0/0", children(seg1));
+				Assert.Equal("2/2", children(seg2));
+
+				Ui.Answer("MessageBoxForm", DialogResult.Yes, null);
+				edit(seg2.Nodes[0], "miDelete");
+				Assert.Equal("1/1", children(seg2));
+				Assert.Same(seg2, tree.SelectedNode);
+			});
+		}
+
 		static string AsXml(IData node)
 		{
 			StringWriter sw = new StringWriter();

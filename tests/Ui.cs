@@ -59,16 +59,27 @@ namespace FormatDefinition.Tests
 		/// </summary>
 		public static void CloseWelcome()
 		{
+			Answer("FormWelcome", System.Windows.Forms.DialogResult.Cancel, null);
+		}
+
+		/// <summary>
+		/// Answers the next dialog of the given type name (a message box is Mono's "MessageBoxForm")
+		/// shown on this thread with the given result, after look has seen it.
+		/// </summary>
+		public static void Answer(string typeName, System.Windows.Forms.DialogResult result, Action<System.Windows.Forms.Form> look)
+		{
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 			timer.Interval = 50;
 			timer.Tick += delegate
 			{
 				foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms)
 				{
-					if (f is FormWelcome)
+					if (f.GetType().Name == typeName && f.Visible)
 					{
 						timer.Dispose();
-						f.Close();
+						if (look != null)
+							look(f);
+						f.DialogResult = result;
 						return;
 					}
 				}
