@@ -14,7 +14,7 @@ namespace FormatDefinition.Tests
 {
 	public class FormTests
 	{
-		static NormalNode Add(IData parent, int type, string manualRegex)
+		internal static NormalNode Add(IData parent, int type, string manualRegex)
 		{
 			NormalNode node = (NormalNode)parent.AddChildNode(type);
 			node.LocatingOption = LocatingOptions.MANUAL;
@@ -102,15 +102,9 @@ namespace FormatDefinition.Tests
 			{
 				fdt.miNew_Click(null, EventArgs.Empty);
 				Root root = fdt.FormatRoot;
-				NormalSegment row = (NormalSegment)root.AddChildNode(NodeType.NORMALSEG);
-				row.LocatingOption = LocatingOptions.MANUAL;
-				row.ManualRegex = "ROW[^\\r\\n]*";
-				NormalField amount = (NormalField)row.AddChildNode(NodeType.NORMALFLD);
-				amount.LocatingOption = LocatingOptions.MANUAL;
-				amount.ManualRegex = "-?\\d+(\\.\\d+)?";
-				NormalSegment total = (NormalSegment)root.AddChildNode(NodeType.NORMALSEG);
-				total.LocatingOption = LocatingOptions.MANUAL;
-				total.ManualRegex = "TOT";
+				NormalNode row = Add(root, NodeType.NORMALSEG, "ROW[^\\r\\n]*");
+				NormalNode amount = Add(row, NodeType.NORMALFLD, "-?\\d+(\\.\\d+)?");
+				NormalNode total = Add(root, NodeType.NORMALSEG, "TOT");
 				TechnicalField sum = (TechnicalField)total.AddChildNode(NodeType.TECHFLD);
 				sum.ReferedNodeID = amount.NodeID;
 				sum.CalculationType = CalculationType.SUM;

@@ -77,8 +77,7 @@ namespace FormatDefinition.Tests
 				Action<string, string> locate = (attributes, regex) =>
 				{
 					object attr = Ui.Get(tabs, attributes);
-					System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-					attr.GetType().GetProperty("LocatingOption", flags).SetValue(attr, LocatingOptions.MANUAL);
+					Ui.Call(attr, "set_LocatingOption", LocatingOptions.MANUAL);
 					TextBox box = (TextBox)Ui.Get(attr, "txtboxRegex");
 					box.Focus();
 					box.Text = regex;
@@ -110,15 +109,8 @@ namespace FormatDefinition.Tests
 			Ui.Run(fdt =>
 			{
 				fdt.miNew_Click(null, EventArgs.Empty);
-				Func<IData, int, NormalNode> add = (parent, type) =>
-				{
-					NormalNode node = (NormalNode)parent.AddChildNode(type);
-					node.LocatingOption = LocatingOptions.MANUAL;
-					node.ManualRegex = "A";
-					return node;
-				};
-				add(add(fdt.FormatRoot, NodeType.NORMALSEG), NodeType.NORMALFLD);
-				add(fdt.FormatRoot, NodeType.NORMALSEG);
+				FormTests.Add(FormTests.Add(fdt.FormatRoot, NodeType.NORMALSEG, "A"), NodeType.NORMALFLD, "A");
+				FormTests.Add(fdt.FormatRoot, NodeType.NORMALSEG, "A");
 				fdt.FormatRoot.FormatCode = "EDIT";
 				string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bfp");
 				fdt.FormatRoot.SaveFormatTree(path);
