@@ -140,6 +140,7 @@ namespace FormatDefinition {
                     {
                         obj.FDLogger.Write("Loading Conditional Field '" + m_name + "' failed.\r\n" + ex.ToString(), System.Diagnostics.TraceLevel.Error);
                     }
+                    throw;
 				}
 			}
 

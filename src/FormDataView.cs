@@ -899,7 +899,9 @@ namespace FormatDefinition
         /// </summary>
         private void Navigate()
         {
-            DataSet ds = (DataSet)dgData.DataSource;
+            // With the mapping function off the grid shows a DataTable; ds is then null and the
+            // navigation below fails into the log.
+            DataSet ds = dgData.DataSource as DataSet;
             bool allowNav = dgData.AllowNavigation;
             try
             {
@@ -947,7 +949,7 @@ namespace FormatDefinition
             }
             catch (Exception err)
             {
-                m_frmFDT.FDLogger.Write("Navigation in Data Preview Window failed.\\r\\n" + err.ToString(),
+                m_frmFDT.FDLogger.Write("Navigation in Data Preview Window failed.\r\n" + err.ToString(),
                     System.Diagnostics.TraceLevel.Error);
             }
             finally
@@ -1035,6 +1037,7 @@ namespace FormatDefinition
         {
             FormParameters f = new FormParameters();
             f.ShowDialog(this);
+            f.Dispose();
             // The backup holds the value used by the last preview. The preview is redone only when
             // the parameter changed, and the backup is updated afterwards so a later unchanged
             // dialog does not refresh again.

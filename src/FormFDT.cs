@@ -1300,7 +1300,12 @@ namespace FormatDefinition
                 DialogResult rv = MessageBox.Show(this, this.m_resMngr.GetString("FD_TXT_FORMAT_UPDATED_LINE1_50") + "\r\n" + this.m_resMngr.GetString("FD_TXT_FORMAT_UPDATED_LINE2_50"), "", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 if (rv == DialogResult.Yes)
                 {
-                    Save();
+                    // A save that is cancelled or fails keeps the window open, as on exit.
+                    if (!Save())
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
                 }
                 else if (rv == DialogResult.Cancel)
                 {

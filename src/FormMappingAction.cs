@@ -35,7 +35,9 @@ namespace FormatDefinition
 			// {0} is the already mapped node, {1} the target.
 			labelTip.Text = string.Format(s, oldNode, target);
 
-			SizeF size = this.CreateGraphics().MeasureString (labelTip.Text, labelTip.Font, labelTip.Width);
+			SizeF size;
+			using (Graphics g = this.CreateGraphics())
+				size = g.MeasureString (labelTip.Text, labelTip.Font, labelTip.Width);
 			// Measured width over label width, rounded up, is the line count; e.g. 500 / 320 gives
 			// 2 lines of size.Height each.
 			labelTip.Height = (int) (Math.Ceiling ((double) (size.Width / labelTip.Width)) * size.Height);

@@ -159,12 +159,14 @@ namespace FormatDefinition {
                     }
                 } catch (Exception ex) {
                     // The log is found through the form registered under the current thread's
-                    // name. If no form is registered there, the failure is not logged at all.
+                    // name. If no form is registered there, the failure is not logged. The load
+                    // then fails.
                     FormFDT obj = Startup.AllFDForms[System.Threading.Thread.CurrentThread.Name] as FormFDT;
                     if (obj != null)
                     {
                         obj.FDLogger.Write("Loading NormalField '" + m_name + "' failed.\r\n" + ex.ToString(), System.Diagnostics.TraceLevel.Error);
                     }
+                    throw;
 				}
 			}
 

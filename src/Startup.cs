@@ -20,7 +20,8 @@ namespace FormatDefinition
 		#region == All Opened forms ==
 		/// <summary>
 		/// Keyed by the name of the thread that opened the form. A Hashtable is used from several
-		/// threads here, but it only allows a single writer at a time.
+		/// threads here, but it only allows a single writer at a time, so writers and the shutdown
+		/// enumeration lock its SyncRoot.
 		/// </summary>
 		private static Hashtable htAllFDForms = new Hashtable();
 		public static Hashtable AllFDForms{get{return htAllFDForms;}}
@@ -154,9 +155,8 @@ namespace FormatDefinition
 					// Windows that are already open keep the language they were created with.
 					AddMenuItems();
 					break;
-				// Any other application event also ends the add-on.
+				// Any other application event, such as a font change, leaves the add-on running.
 				default:
-					OnApplicationExit(null,null);
 					break;
 			}
 		}
@@ -165,13 +165,23 @@ namespace FormatDefinition
 		{
 			try
 			{
-				IDictionaryEnumerator enumerator = htAllFDForms.GetEnumerator();
-				while(enumerator.MoveNext())
+				lock (htAllFDForms.SyncRoot)
 				{
-					FormatDefinition.FormFDT frm =  enumerator.Value as FormatDefinition.FormFDT;
-					// Close is called from the shutdown thread, not from the thread that owns each
-					// form. A form missing from the table would make frm null here.
-					frm.Close();
+					IDictionaryEnumerator enumerator = htAllFDForms.GetEnumerator();
+					while(enumerator.MoveNext())
+					{
+						FormatDefinition.FormFDT frm =  enumerator.Value as FormatDefinition.FormFDT;
+						// Close runs on the thread that owns each form. A form that fails to close
+						// does not keep the others open or the menu entry in the client.
+						try
+						{
+							frm.Invoke(new MethodInvoker(frm.Close));
+						}
+						catch(Exception Ex)
+						{
+							frm.FDLogger.Write("Closing window [" + enumerator.Key + "] at shutdown failed.\r\n" + Ex.ToString(), System.Diagnostics.TraceLevel.Error);
+						}
+					}
 				}
 				RemoveMenuItems();
 			}
@@ -286,11 +296,14 @@ namespace FormatDefinition
 
 			FormFDT mainForm = new FormFDT (MapLanguageName(SBO_Application.Language));
 			// This is the registration that OnApplicationExit enumerates to close open windows.
-			// The entry is never removed when a window closes.
-			htAllFDForms.Add(System.Threading.Thread.CurrentThread.Name,mainForm);
+			// The entry is removed when the window's message loop ends.
+			lock (htAllFDForms.SyncRoot)
+				htAllFDForms.Add(System.Threading.Thread.CurrentThread.Name,mainForm);
 			// Application.Run blocks until this form closes, so Activate runs only after that.
 			System.Windows.Forms.Application.Run(mainForm);
 			mainForm.Activate();
+			lock (htAllFDForms.SyncRoot)
+				htAllFDForms.Remove(System.Threading.Thread.CurrentThread.Name);
 
 		}
 	}

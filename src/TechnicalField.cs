@@ -113,6 +113,7 @@ namespace FormatDefinition {
                     {
                         obj.FDLogger.Write("Loading Calculated Field '" + m_name + "' failed.\r\n" + ex.ToString(), System.Diagnostics.TraceLevel.Error);
                     }
+                    throw;
 				}
 			}
 
@@ -195,12 +196,13 @@ namespace FormatDefinition {
             }
 
             /// <summary>
-            /// Only the shared node data is copied. The referred node and the calculation type
-            /// start again from the constructor defaults.
+            /// The shared node data is copied, then the referred node and the calculation type.
             /// </summary>
             public override IData Clone() {
                 TechnicalField e = new TechnicalField(Utility.Clone(Name));
                 e.CloneData(this);
+                e.ReferedNodeID = ReferedNodeID;
+                e.CalculationType = CalculationType;
 				return e;
 			}
 

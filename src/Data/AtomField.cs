@@ -39,7 +39,7 @@ namespace FormatDefinition.Data
           this.NodeID = e.SelectSingleNode("NodeID").InnerText;
         this.Root = root;
         // Registration happens before the remaining elements are read, so a node whose load fails
-        // later stays registered under its NodeID even though the constructor swallowed the error.
+        // later stays registered under its NodeID in the root that the failed load drops.
         Root.AllNodes.Add(this.NodeID, this);
         this.m_seed = int.Parse(XmlEscaping.Unescape(e.SelectSingleNode("Seed").InnerText));
         this.Index = int.Parse(XmlEscaping.Unescape(e.SelectSingleNode("Index").InnerText));
@@ -86,8 +86,7 @@ namespace FormatDefinition.Data
       catch (Exception err)
       {
         // A load failure is logged against the form registered under the current thread's name and
-        // is not rethrown. The field is returned partly populated, holding whatever was read
-        // before the failing element.
+        // rethrown, so the load fails instead of using a partly read field.
         FormatDefinition.FormFDT form = (Startup.AllFDForms[Thread.CurrentThread.Name] as FormatDefinition.FormFDT);
         if (form != null)
         {
@@ -95,6 +94,7 @@ namespace FormatDefinition.Data
           "Loading Result Field '" + m_name + "' failed.\r\n" + err.ToString(),
           TraceLevel.Error);
         }
+        throw;
       }
     }
 

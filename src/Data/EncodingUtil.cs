@@ -171,7 +171,7 @@ namespace FormatDefinition.Data
 				}
 				else if (encode == 70000)
 				{
-					// 70000 and 70002 both read as little-endian.
+					// Little-endian unless the byte order mark says otherwise.
 					en = new System.Text.UnicodeEncoding(false, false);
 				}
 				else if (encode == 70001)
@@ -183,9 +183,10 @@ namespace FormatDefinition.Data
 					en = new System.Text.UnicodeEncoding(false, false);
 				}
 
-				// BOM detection is off, so the encoding chosen here always applies.
-				tr = new System.IO.StreamReader(path, en, false);
-				if (encode >= 70000 && encode <= 70002)
+				// Only 70000 takes the byte order from the byte order mark (little-endian when
+				// there is none); the other codes always apply as chosen here.
+				tr = new System.IO.StreamReader(path, en, encode == 70000);
+				if (encode >= 70000 && encode <= 70002 && tr.Peek() == 0xFEFF)
 				{
 					// skip the preamble ("0xFFFE" for Unicode, "0xFEFF" for Reverse Unicode)
 					tr.Read(new char[1], 0, 1);

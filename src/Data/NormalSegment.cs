@@ -180,10 +180,11 @@ namespace FormatDefinition.Data
             }
             catch (Exception exc)
             {
-                // Exceptions are logged to the form of the current thread and swallowed, leaving a
-                // partly loaded segment.
+                // Exceptions are logged to the form of the current thread and rethrown, so the load
+                // fails instead of using a partly loaded segment.
                 var wnd = Startup.AllFDForms[Thread.CurrentThread.Name] as FormFDT;
                 wnd?.FDLogger.Write("Loading normal segment '" + this.m_name + "' failed.\r\n" + exc.ToString(), TraceLevel.Error);
+                throw;
             }
         }
         #endregion Construction

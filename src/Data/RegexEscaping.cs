@@ -15,8 +15,8 @@ namespace FormatDefinition.Data
         /// <returns>完成转义的字符串</returns>
         public static string Escape(string str)
         {
-            // Backslash and braces are not escaped, so an input containing \ or { passes through
-            // unchanged.
+            // Backslash is not escaped: the texts hold the symbols \r, \n, \t and \\ as regex
+            // escapes (see CountOfSpecialChar), and a lone backslash is refused as input.
             str = str.Replace("|", "\\|");
             str = str.Replace(".", "\\.");
             str = str.Replace("$", "\\$");
@@ -31,6 +31,8 @@ namespace FormatDefinition.Data
             str = str.Replace(")", "\\)");
             str = str.Replace("[", "\\[");
             str = str.Replace("]", "\\]");
+            str = str.Replace("{", "\\{");
+            str = str.Replace("}", "\\}");
 
             return str;
         }

@@ -190,10 +190,13 @@ namespace FormatDefinition.Data
                     }
                     // This runs only after every child has been bound, so the target tree is
                     // completed against the whole loaded format tree.
-                    m_mapMngr.ComplementTargetTree();
+                    if (m_mapMngr != null)
+                        m_mapMngr.ComplementTargetTree();
                 }
                 catch
                 {
+                    // A part that cannot be read fails the load instead of giving a partial tree.
+                    throw;
                 }
             }
 		}
@@ -372,8 +375,9 @@ namespace FormatDefinition.Data
 					sw.Close();
 				}
 
-				// generate real rules from bfp.xml
-				this.GenerateRules(path);
+				// generate real rules from bfp.xml; a save whose rules cannot be written fails
+				if (!this.GenerateRules(path))
+					throw new IOException("The rules of '" + path + "' could not be generated.");
 			}
 		}
 
@@ -490,6 +494,10 @@ namespace FormatDefinition.Data
                 if (reader != null)
                 {
                     reader.Close();
+                }
+                else if (sr != null)
+                {
+                    sr.Close();
                 }
             }			
 		}

@@ -200,10 +200,11 @@ namespace FormatDefinition.Data
             }
             catch (Exception exc)
             {
-                // Load errors never propagate. They are logged to the form registered under the
-                // current thread's name, and the group keeps whatever was read before the failure.
+                // Load errors are logged to the form registered under the current thread's name and
+                // rethrown, so the load fails instead of using a partly read group.
                 var wnd = Startup.AllFDForms[Thread.CurrentThread.Name] as FormFDT;
                 wnd?.FDLogger.Write("Loading segment group '" + this.m_name + "' failed.\r\n" + exc.ToString(), TraceLevel.Error);
+                throw;
             }
         }
         #endregion Construction

@@ -12,7 +12,7 @@ namespace FormatDefinition.Data
             str = str.Replace("<", "&lt;");
             str = str.Replace(">", "&gt;");
             str = str.Replace("'", "&apos;");
-            str = str.Replace("\"\"", "&quot;");
+            str = str.Replace("\"", "&quot;");
 
             return str;
         }
@@ -22,7 +22,7 @@ namespace FormatDefinition.Data
             str = str.Replace("&lt;", "<");
             str = str.Replace("&gt;", ">");
             str = str.Replace("&apos;", "'");
-            str = str.Replace("&quot;", "\"\"");
+            str = str.Replace("&quot;", "\"");
             // "&amp;" is decoded last, so "&amp;lt;" becomes "&lt;" and not "<".
             str = str.Replace("&amp;", "&");
 

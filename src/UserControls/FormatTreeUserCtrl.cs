@@ -619,6 +619,9 @@ namespace FormatDefinition.UserControls
 
 		public void miAddSegGrp_Click(object sender, EventArgs e)
 		{
+			if( !m_nodeInfoTabCtrl.ValidateUserInput() )
+				return;
+
 			// Edits to the Root are saved here, because selecting the new child runs BeforeSelect,
 			// and that validates and saves the node being left.
 			if( tvFormatTree.SelectedNode == tvFormatTree.Nodes[0] )
@@ -771,8 +774,8 @@ namespace FormatDefinition.UserControls
 				
 				tvFormatTree.SelectedNode.Remove();
 				tvFormatTree.SelectedNode = parentNode;
+				ParentForm.FormatChanged = true;
 			}
-			ParentForm.FormatChanged = true;
 		}
 
 		public void miExpand_Click(object sender, EventArgs e)
@@ -999,16 +1002,17 @@ namespace FormatDefinition.UserControls
 		/// </summary>
 		private void tvFormatTree_ItemDrag(object sender, System.Windows.Forms.ItemDragEventArgs e)
 		{
-			// Root can not be dragged!
-			if( tvFormatTree.SelectedNode == tvFormatTree.Nodes[0] )
+			// The grabbed node is dragged, even when selecting it was refused. Root can not be
+			// dragged!
+			TreeNode node = ( TreeNode )e.Item;
+			if( node == tvFormatTree.Nodes[0] )
 				return;
 
-			TreeNode node = tvFormatTree.SelectedNode;
 			if( node != null && e.Button == MouseButtons.Left )
 			{
 				tvFormatTree.DoDragDrop( node, DragDropEffects.Copy | DragDropEffects.Move );
 
-				m_frmFDT.FDLogger.Write( "Node '" + tvFormatTree.SelectedNode.Text + "' was dragged.", System.Diagnostics.TraceLevel.Info );
+				m_frmFDT.FDLogger.Write( "Node '" + node.Text + "' was dragged.", System.Diagnostics.TraceLevel.Info );
 			}
 		}
 
@@ -1071,6 +1075,16 @@ namespace FormatDefinition.UserControls
 				{
 					e.Effect = DragDropEffects.None;
 					return;
+				}
+
+				// A node can not be moved into its own subtree.
+				for( TreeNode receiver = targetNode.Parent; receiver != null; receiver = receiver.Parent )
+				{
+					if( receiver == draggedNode && e.Effect == DragDropEffects.Move )
+					{
+						e.Effect = DragDropEffects.None;
+						return;
+					}
 				}
 			}
 			else

@@ -357,6 +357,8 @@ namespace FormatDefinition.UserControls
 		private System.Windows.Forms.Label lblDelimiter;
 		private System.Windows.Forms.TextBox txtLineFeed;
 		private System.Windows.Forms.TextBox txtLineLength;
+		/// <summary>The last text of txtLineLength that parses as a line length.</summary>
+		private string m_lineLengthText = "";
 
 		// Required designer variable.
 		private System.ComponentModel.Container components = null;
@@ -431,6 +433,7 @@ namespace FormatDefinition.UserControls
 			this.txtLineLength.TabIndex = 3;
 			this.txtLineLength.Text = "";
 			this.txtLineLength.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.txtLineLength_KeyPress);
+			this.txtLineLength.TextChanged += new System.EventHandler(this.txtLineLength_TextChanged);
 			// 
 			// lblFixedLineLen
 			// 
@@ -554,6 +557,19 @@ namespace FormatDefinition.UserControls
 			}
 		}
 
+		/// <summary>
+		/// Text pasted into the box passes the KeyPress filter: a text that is not a whole number
+		/// in int range is undone, so the FixedLineLenth getter does not throw.
+		/// </summary>
+		private void txtLineLength_TextChanged(object sender, System.EventArgs e)
+		{
+			int len;
+			if(this.txtLineLength.Text.Length == 0 || int.TryParse(this.txtLineLength.Text, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out len))
+				m_lineLengthText = this.txtLineLength.Text;
+			else
+				this.txtLineLength.Text = m_lineLengthText;
+		}
+
 		#region public method
 
 		public void Localize(System.Resources.ResourceManager rm)
@@ -616,8 +632,8 @@ namespace FormatDefinition.UserControls
 			{
 				if(this.txtLineLength.Text.Length == 0)
 					return -1;
-				// The KeyPress filter keeps this text digits-only and within int range. Text set
-				// through the setter is likewise a formatted int.
+				// The KeyPress filter and the TextChanged check keep this text digits-only and
+				// within int range. Text set through the setter is likewise a formatted int.
 				return int.Parse(this.txtLineLength.Text);
 			}
 		}

@@ -68,7 +68,7 @@ namespace FormatDefinition.UserControls
 			Rectangle rectangle = new Rectangle(left_start, left_top + 1, this.Width - 2, this.Height - 8);
 			
 			g.FillRectangle(fillcolor, rectangle);
-			g.DrawString(m_text, this.Font, new SolidBrush(Color.Black), text_start, 0);
+			g.DrawString(m_text, this.Font, Brushes.Black, text_start, 0);
 
 			// draw frame 
 			Pen lightpen = new Pen(white, 1);
@@ -89,6 +89,12 @@ namespace FormatDefinition.UserControls
 
 			g.DrawLine (darkpen, new Point(left_start, left_top), new Point(text_start, 6));				// Text Line1
 			g.DrawLine (darkpen, new Point(text_start + text_size, 6), new Point(right_end, right_btm));					// Text Line2
+
+			lightpen.Dispose();
+			darkpen.Dispose();
+			fillcolor.Dispose();
+			controldark.Dispose();
+			white.Dispose();
 		}
 
 		/// <summary>
@@ -132,9 +138,9 @@ namespace FormatDefinition.UserControls
 		{
 			set
 			{
-				// Setting the caption does not repaint, so the old text stays on screen until the
-				// next paint.
+				// The caption is repainted at once, with the gap in the top line.
 				m_text = value;
+				this.Invalidate();
 			}
 			get
 			{

@@ -496,6 +496,7 @@ namespace FormatDefinition.UserControls
 			string mappingMethod = fld.MappingMethod;
 			string targetTable = fld.MappingTargetTable;
 			string targetField = fld.MappingTargetField;
+			string constantValue = fld.MappingConstantValue;
 
 			if( fld.HasMapping != rbtnNormalMapping.Checked )
 			{
@@ -570,6 +571,7 @@ namespace FormatDefinition.UserControls
 					fld.MappingMethod = mappingMethod;
 					fld.MappingTargetTable = targetTable;
 					fld.MappingTargetField = targetField;
+					fld.MappingConstantValue = constantValue;
 					dirty = false;
 					// Refreshes the controls from the restored field so the panel matches what is
 					// kept.

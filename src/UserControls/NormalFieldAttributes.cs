@@ -604,7 +604,7 @@ namespace FormatDefinition.UserControls
 
 		/// <summary>
 		/// Lets through backspace, at most one comma, and digits, and only if the resulting text
-		/// still parses in each part around the comma. This keeps every value under int.MaxValue so
+		/// still parses in each non-empty part around the comma. This keeps every value under int.MaxValue so
 		/// the later int.Parse calls do not throw.
 		/// </summary>
 		private void txtboxLen_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
@@ -614,9 +614,8 @@ namespace FormatDefinition.UserControls
 
 			if ( e.KeyChar == ',' )
 			{
-				// A comma is refused only when one already sits after the first character; a
-				// leading comma does not block a second one.
-				if ( txtboxLen.Text.IndexOf(",") > 0 )
+				// A comma is refused when the text already holds one.
+				if ( txtboxLen.Text.IndexOf(",") >= 0 )
 					e.Handled = true;
 
 				return;
@@ -638,10 +637,9 @@ namespace FormatDefinition.UserControls
 					int.Parse(str);
 				else
 				{
-					// An empty side of the comma makes int.Parse throw, which rejects the key.
-					// Typing a digit into "5," or ",5" is therefore refused as well.
-					int.Parse(str.Substring(0, pos));
-					int.Parse(str.Substring(pos+1));
+					// A side of the comma may be empty, as in ",5" and "5,".
+					if ( pos > 0 ) int.Parse(str.Substring(0, pos));
+					if ( pos < str.Length-1 ) int.Parse(str.Substring(pos+1));
 				}
 			}
 			catch{ e.Handled = true; }
@@ -699,7 +697,7 @@ namespace FormatDefinition.UserControls
 
 			if ( e.KeyChar == ',' )
 			{
-				if ( txtboxLenFromPos.Text.IndexOf(",") > 0 )
+				if ( txtboxLenFromPos.Text.IndexOf(",") >= 0 )
 					e.Handled = true;
 
 				return;
@@ -719,8 +717,8 @@ namespace FormatDefinition.UserControls
 					int.Parse(str);
 				else
 				{
-					int.Parse(str.Substring(0, pos));
-					int.Parse(str.Substring(pos+1));
+					if ( pos > 0 ) int.Parse(str.Substring(0, pos));
+					if ( pos < str.Length-1 ) int.Parse(str.Substring(pos+1));
 				}
 			}
 			catch{ e.Handled = true; }
@@ -1118,7 +1116,7 @@ namespace FormatDefinition.UserControls
 					fld.EndingKeyword = "";
 					fld.LengthWhenKeyword = -1;	// not applied
 					fld.PrecedingKeyword = "";
-					fld.EndingKeyword = "";
+					fld.FollowingKeyword = "";
 					fld.DelimiterUsingRegex = false;
 					fld.Delimiter = "";
 					fld.SplittingIndex = -1;
@@ -1201,7 +1199,7 @@ namespace FormatDefinition.UserControls
 								sibling.EndingKeyword = "";
 								sibling.LengthWhenKeyword = -1;	// not applied
 								sibling.PrecedingKeyword = "";
-								sibling.EndingKeyword = "";
+								sibling.FollowingKeyword = "";
 								sibling.Position = -1;
 								sibling.LengthWhenPosition = -1;
 								sibling.ManualRegex = "";
@@ -1229,7 +1227,7 @@ namespace FormatDefinition.UserControls
 					fld.EndingKeyword = "";
 					fld.LengthWhenKeyword = -1;	// not applied
 					fld.PrecedingKeyword = "";
-					fld.EndingKeyword = "";
+					fld.FollowingKeyword = "";
 					fld.Position = -1;
 					fld.LengthWhenPosition = -1;
 					fld.DelimiterUsingRegex = false;

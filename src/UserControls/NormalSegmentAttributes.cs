@@ -530,9 +530,8 @@ namespace FormatDefinition.UserControls {
 				return;
 			}
 			else if(e.KeyChar == ','){
-				// A second comma is rejected only when an existing comma sits after the first
-				// character. A text that starts with "," still accepts another comma.
-				if(txtboxLen.Text.IndexOf(",") > 0){
+				// A second comma is rejected wherever the first one sits.
+				if(txtboxLen.Text.IndexOf(",") >= 0){
 					e.Handled = true;
 				}
 				return;
@@ -545,7 +544,7 @@ namespace FormatDefinition.UserControls {
 			try{
 				// The text is rebuilt as it would look after the keystroke, replacing any selected
 				// text, so the digit is refused if either side of the comma would not fit in an
-				// int.
+				// int. A side may be empty, as in "5," or ",5".
 				string txt = txtboxLen.Text.Substring(0, txtboxLen.SelectionStart) + e.KeyChar +
 					txtboxLen.Text.Substring(txtboxLen.SelectionStart + txtboxLen.SelectionLength);
 
@@ -554,10 +553,8 @@ namespace FormatDefinition.UserControls {
 					int.Parse(txt);
 				}
 				else{
-					// An empty side such as "5," or ",5" makes int.Parse throw. Digits typed next
-					// to a bare comma are therefore refused by this check.
-					int.Parse(txt.Substring(0, index));
-					int.Parse(txt.Substring(index+1));
+					if(index > 0) int.Parse(txt.Substring(0, index));
+					if(index < txt.Length-1) int.Parse(txt.Substring(index+1));
 				}
 			}
 			catch{
@@ -624,7 +621,7 @@ namespace FormatDefinition.UserControls {
 				return;
 			}
 			else if(e.KeyChar == ','){
-				if(txtboxLenFromPos.Text.IndexOf(",") > 0){
+				if(txtboxLenFromPos.Text.IndexOf(",") >= 0){
 					e.Handled = true;
 				}
 				return;
@@ -643,8 +640,8 @@ namespace FormatDefinition.UserControls {
 					int.Parse(txt);
 				}
 				else{
-					int.Parse(txt.Substring(0, index));
-					int.Parse(txt.Substring(index+1));
+					if(index > 0) int.Parse(txt.Substring(0, index));
+					if(index < txt.Length-1) int.Parse(txt.Substring(index+1));
 				}
 			}
 			catch{
@@ -863,7 +860,7 @@ namespace FormatDefinition.UserControls {
 					fld.EndingKeyword = "";
 					fld.LengthWhenKeyword = -1;
 					fld.PrecedingKeyword = "";
-					fld.EndingKeyword = "";
+					fld.FollowingKeyword = "";
 
 					// ±âÁ¸ÀÇ Delimiter °ü·Ã ¿É¼ÇÀº invalid·Î setting
 					// ±âÁ¸ÀÇ Manual Option °ü·Ã ¿É¼ÇÀº invalid·Î setting
@@ -971,7 +968,7 @@ namespace FormatDefinition.UserControls {
 								// ¼¼ÆÃ -> 2a.¡¤invalid
 								brother.PrecedingKeyword = "";
 								// ¼¼ÆÃ -> 2a.¡¤invalid
-								brother.EndingKeyword = "";
+								brother.FollowingKeyword = "";
 	
 								// ¼¼ÆÃ -> 2a.¡¤invalid
 								brother.Position = -1;
@@ -1001,12 +998,14 @@ namespace FormatDefinition.UserControls {
 					fld.StartingKeyword = "";
 					fld.EndingKeyword = "";
 					fld.LengthWhenKeyword = -1;
+					fld.MaxLengthWhenKeyword = -1;
 					fld.PrecedingKeyword = "";
-					fld.EndingKeyword = "";
+					fld.FollowingKeyword = "";
 
 					//±âÁ¸ÀÇ Position °ü·Ã ¿É¼ÇÀº invalid·Î setting
 					fld.Position = -1;
 					fld.LengthWhenPosition = -1;
+					fld.MaxLengthWhenPosition = -1;
 
 					// ±âÁ¸ÀÇ Delimiter °ü·Ã ¿É¼ÇÀº invalid·Î setting
 					fld.DelimiterUsingRegex = false;

@@ -592,7 +592,7 @@ namespace FormatDefinition.UserControls
 			// Only one comma is allowable.
 			if (e.KeyChar == ',')
 			{
-				if (txtboxLen.Text.IndexOf(",") > 0)
+				if (txtboxLen.Text.IndexOf(",") >= 0)
 					e.Handled = true;
 				return;
 			}
@@ -616,10 +616,10 @@ namespace FormatDefinition.UserControls
 					}
 					else
 					{
-						// Each side of the comma must parse as an int on its own. A parse failure
-						// lands in the catch and drops the key.
-						int.Parse(strTemp.Substring(0, iIndex));
-						int.Parse(strTemp.Substring(iIndex + 1));
+						// Each side of the comma must be empty, as in ",5" and "5,", or parse as an
+						// int on its own. A parse failure lands in the catch and drops the key.
+						if (iIndex > 0) int.Parse(strTemp.Substring(0, iIndex));
+						if (iIndex < strTemp.Length - 1) int.Parse(strTemp.Substring(iIndex + 1));
 					}
 				}
 			}
@@ -686,7 +686,7 @@ namespace FormatDefinition.UserControls
 			// Only one comma is allowable.
 			if (e.KeyChar == ',')
 			{
-				if (txtboxLenFromPos.Text.IndexOf(",") > 0)
+				if (txtboxLenFromPos.Text.IndexOf(",") >= 0)
 					e.Handled = true;
 				return;
 			}
@@ -707,8 +707,8 @@ namespace FormatDefinition.UserControls
 					}
 					else
 					{
-						int.Parse(strTemp.Substring(0, iIndex));
-						int.Parse(strTemp.Substring(iIndex + 1));
+						if (iIndex > 0) int.Parse(strTemp.Substring(0, iIndex));
+						if (iIndex < strTemp.Length - 1) int.Parse(strTemp.Substring(iIndex + 1));
 					}
 				}
 			}
@@ -911,7 +911,7 @@ namespace FormatDefinition.UserControls
 					fld.MaxLengthWhenKeyword = -1;
 					fld.MaxLengthWhenPosition = -1;
 					fld.PrecedingKeyword = "";
-					fld.EndingKeyword = "";
+					fld.FollowingKeyword = "";
 					fld.Position = -1;
 					fld.LengthWhenPosition = -1;
 					fld.DelimiterUsingRegex = false;
@@ -971,7 +971,7 @@ namespace FormatDefinition.UserControls
 					fld.EndingKeyword = "";
 					fld.LengthWhenKeyword = -1;
 					fld.PrecedingKeyword = "";
-					fld.EndingKeyword = "";
+					fld.FollowingKeyword = "";
 					fld.DelimiterUsingRegex = false;
 					fld.Delimiter = "";
 					fld.SplittingIndex = -1;
@@ -1021,6 +1021,16 @@ namespace FormatDefinition.UserControls
 							fld.SplittingIndex = SplittingIndex;
 							bChanged = true;
 						}
+						// The other options are cleared, as for the siblings below.
+						fld.ChildrenSequential = true;
+						fld.StartingKeyword = "";
+						fld.EndingKeyword = "";
+						fld.LengthWhenKeyword = -1;
+						fld.PrecedingKeyword = "";
+						fld.FollowingKeyword = "";
+						fld.Position = -1;
+						fld.LengthWhenPosition = -1;
+						fld.ManualRegex = "";
 					}
 					else if (dlgResult == System.Windows.Forms.DialogResult.Yes)
 					{	// Apply sibling nodes.
@@ -1059,7 +1069,7 @@ namespace FormatDefinition.UserControls
 								siblingTmp.EndingKeyword = "";
 								siblingTmp.LengthWhenKeyword = -1;
 								siblingTmp.PrecedingKeyword = "";
-								siblingTmp.EndingKeyword = "";
+								siblingTmp.FollowingKeyword = "";
 								siblingTmp.Position = -1;
 								siblingTmp.LengthWhenPosition = -1;
 								siblingTmp.ManualRegex = "";
@@ -1087,7 +1097,7 @@ namespace FormatDefinition.UserControls
 					fld.EndingKeyword = "";
 					fld.LengthWhenKeyword = -1;
 					fld.PrecedingKeyword = "";
-					fld.EndingKeyword = "";
+					fld.FollowingKeyword = "";
 					fld.Position = -1;
 					fld.LengthWhenPosition = -1;
 					fld.DelimiterUsingRegex = false;

@@ -65,7 +65,7 @@ namespace FormatDefinition.Data.Mapping
                   {
                     char c2 = remainingText[iNext];
                     if (c2 != '"' && !inSingleQuote) inDoubleQuote = !inDoubleQuote;
-                    else iNext++;
+                    else if (c2 == '"') iNext++;
                   }
                   break;
                 case '\'':
@@ -73,7 +73,7 @@ namespace FormatDefinition.Data.Mapping
                   {
                     char c2 = remainingText[iNext];
                     if (c2 != '\'' && !inDoubleQuote) inSingleQuote = !inSingleQuote;
-                    else iNext++;
+                    else if (c2 == '\'') iNext++;
                   }
                   break;
               }
@@ -87,11 +87,12 @@ namespace FormatDefinition.Data.Mapping
             // the length is 4-1-2=1, giving "a".
             string args = remainingText.Substring(remainingText.IndexOf("(") + 1, (iNext - remainingText.IndexOf("(") - 2));
 
-            // Advances past the name, the parentheses and the arguments. Trailing spaces are not
-            // counted, so the next pass starts on them.
+            // Advances past the name, the parentheses and the arguments, then past any spaces after
+            // the ')', so the next pass starts on the separating comma.
             index += fName.Length + args.Length + 2;
             
             if (funcMatch.Index == 1) index++;
+            while (index < strText.Length && char.IsWhiteSpace(strText[index])) index++;
 
             fName = fName.Trim();
             MappingFunction func = null;
@@ -141,7 +142,8 @@ namespace FormatDefinition.Data.Mapping
             if ((funcPart.StartsWith("'") && funcPart.EndsWith("'")) ||
               funcPart.StartsWith("\"") && funcPart.EndsWith("\""))
             {
-              func = new MappingOperand(OperandType.CONSTANT, funcPart.Substring(1, funcPart.Length - 2));
+              // A doubled quote inside the string stands for one quote character.
+              func = new MappingOperand(OperandType.CONSTANT, funcPart.Substring(1, funcPart.Length - 2).Replace(new string(funcPart[0], 2), funcPart.Substring(0, 1)));
             }
             else if (funcPart.Equals("."))
             {

@@ -56,9 +56,7 @@ namespace FormatDefinition.Data.Mapping
 
                 newVar.SetAttribute("name", strVarName);
 
-                // The value is wrapped in single quotes without escaping, so a constant that
-                // contains ' gives an invalid select.
-                newVar.SetAttribute("select", "'" + m_value + "'");
+                newVar.SetAttribute("select", XPathLiteral(m_value));
 
                 htVars.Add(m_id, strVarName);
 
@@ -90,7 +88,8 @@ namespace FormatDefinition.Data.Mapping
             }
 
             // This walks up the path until an ancestor with a bound variable is found. It relies
-            // on some prefix, normally the root, having been registered first.
+            // on some prefix, normally the root, having been registered first, and throws when
+            // none is.
             while (!htVars.Contains(strMatch))
             {
                 try
@@ -106,6 +105,8 @@ namespace FormatDefinition.Data.Mapping
                     {
                         form.FDLogger.Write("Error happens when generating the mapping rule for a source node '" + strMatch + "'. \r\n" + e.ToString(), TraceLevel.Error);
                     }
+                    // No ancestor is bound, so the path would never shorten again.
+                    throw;
                 }
             }
 
@@ -184,6 +185,19 @@ namespace FormatDefinition.Data.Mapping
             return xmlProduce;
         }
 
+        /// <summary>
+        /// XPath 1.0 has no escape inside a string literal: a text holding ' is quoted with ", and
+        /// one holding both quotes is put together with concat().
+        /// </summary>
+        private static string XPathLiteral(string text)
+        {
+            if (text.IndexOf('\'') < 0)
+                return "'" + text + "'";
+            if (text.IndexOf('"') < 0)
+                return "\"" + text + "\"";
+            return "concat('" + text.Replace("'", "', \"'\", '") + "')";
+        }
+
         public XmlElement GenerateMappingRuleBySingle(XmlElement xmlParent, Hashtable htVars, ArrayList alCallTemplates)
         {
             return GenerateMappingRuleBySingle(xmlParent, htVars, alCallTemplates, true);
@@ -209,7 +223,7 @@ namespace FormatDefinition.Data.Mapping
 
                 xmlVar.SetAttribute("name", strVarName);
 
-                xmlVar.SetAttribute("select", "'" + m_value + "'");
+                xmlVar.SetAttribute("select", XPathLiteral(m_value));
 
                 htVars.Add(m_id, strVarName);
 

@@ -270,6 +270,11 @@ namespace FormatDefinition.Data.Mapping
 					}
 				}
 				
+				if (path != null && path.Length > 0)
+				{
+					xdoc.Save(path);
+				}
+
 				try
 				{
 					// for logging
@@ -813,23 +818,24 @@ namespace FormatDefinition.Data.Mapping
 
 				if (fld.MappingTargetOffset > 0)
 				{
-					// When the offset is positive the existing Source is cast to MappingFunction,
-					// so a previous non-function source here throws an invalid cast, caught by the
-					// segment handler.
-					MappingFunction mfNew = (MappingFunction)ni.Source;
-					if (mfNew == null)
+					// A positive offset joins an FD concat. As in the editor, an existing source
+					// that is not an FD concat is kept and this mapping is dropped.
+					MappingFunction mfNew = ni.Source == null ? new MappingFunction("concat", FunctionType.FD) : ni.Source as MappingFunction;
+					if (mfNew != null && mfNew.Type == FunctionType.FD && mfNew.Name == "concat")
 					{
-						mfNew = new MappingFunction("concat", FunctionType.FD);
+						mfNew.AddOperand(fld.MappingTargetOffset, mf);
+						// The space separator is keyed at offset + 0.5 so it sorts directly after its
+						// operand and never collides with an integer offset.
+						mfNew.AddOperand(fld.MappingTargetOffset + 0.5, new MappingOperand(OperandType.CONSTANT, " "));
+						ni.Source = mfNew;
+						ni.NodeMappingFrom = fld;
 					}
-					mfNew.AddOperand(fld.MappingTargetOffset, mf);
-					// The space separator is keyed at offset + 0.5 so it sorts directly after its
-					// operand and never collides with an integer offset.
-					mfNew.AddOperand(fld.MappingTargetOffset + 0.5, new MappingOperand(OperandType.CONSTANT, " "));
-					mf = mfNew;
 				}
-
-				ni.Source = mf;
-				ni.NodeMappingFrom = fld;
+				else
+				{
+					ni.Source = mf;
+					ni.NodeMappingFrom = fld;
+				}
 			}
 			else if (fld.HasMapping
 				&& fld.MappingTargetTable.Length > 0)
@@ -1063,16 +1069,17 @@ namespace FormatDefinition.Data.Mapping
 		/// <param name="tn">node</param>
 		private void ReBuildTargetTree(TreeNode tn)
 		{
+			// As when the tree is loaded, every node is registered by path, folders included,
+			// and a field is listed only under a parent that is a table.
 			NodeInfo ni = (NodeInfo)tn.Tag;
+			m_htTargetNodes.Add(tn.FullPath, tn);
 			if (ni.NodeType == MappingTargetType.STRUCTURE)
 			{
 				m_alTables.Add(tn.FullPath);
-				m_htTargetNodes.Add(tn.FullPath, tn);
 				m_htFieldsInTables.Add(tn.FullPath, new ArrayList());
 			}
-			else if (ni.NodeType == MappingTargetType.FIELD)
+			else if (ni.NodeType == MappingTargetType.FIELD && m_htFieldsInTables.Contains(tn.Parent.FullPath))
 			{
-				m_htTargetNodes.Add(tn.FullPath, tn);
 				ArrayList alFields = (ArrayList)m_htFieldsInTables[tn.Parent.FullPath];
 				alFields.Add(tn.FullPath);
 			}
@@ -1152,9 +1159,10 @@ namespace FormatDefinition.Data.Mapping
 							tnParent.Nodes.Insert( tnParent.Nodes.IndexOf(tnNext), tnSubTgt );
 							seg.MappingTargetTable = tnSubTgt.FullPath;
                             // The lists are rebuilt a few lines below, so this insertion only
-                            // matters until then; IndexOf returns -1 when tnNext is not a table
-                            // path, and Insert would then throw.
-                            m_alTables.Insert(m_alTables.IndexOf(tnNext.FullPath), tnSubTgt.FullPath);
+                            // matters until then; when tnNext is a field or folder, not a table,
+                            // the copy goes at the end.
+                            int nTableIndex = m_alTables.IndexOf(tnNext.FullPath);
+                            m_alTables.Insert(nTableIndex == -1 ? m_alTables.Count : nTableIndex, tnSubTgt.FullPath);
                         }
 						else
 						{
@@ -1251,6 +1259,10 @@ namespace FormatDefinition.Data.Mapping
                     mfConst.AddOperand(2, new MappingOperand(OperandType.RETURN, fld.MappingConstantValue));
                     mf = mfConst;
                 }
+
+                // The method did not parse; the error has been shown above.
+                if (mf == null)
+                    return false;
 
 				bool bDuplicate = false;
 				IMappingUnit mfSrc = ni.Source;

@@ -242,7 +242,8 @@ namespace FormatDefinition.Data.Mapping
                     {
                         ((Field)ni.m_nodeMappedFrom).MappingTargetField = ni.m_bindingTN.FullPath;
                     }
-                    else
+                    // A new duplicate has no source node mapped yet; only its label is renumbered.
+                    else if (ni.m_nodeMappedFrom != null)
                     {
                         FormFDT form = Startup.AllFDForms[Thread.CurrentThread.Name] as FormFDT;
                         if (form != null)
@@ -254,7 +255,8 @@ namespace FormatDefinition.Data.Mapping
                     }
 
                     //重新调整依附于该目标结点的源结点的映射目标描述中的duplicateID
-                    ni.m_nodeMappedFrom.MappingTargetDuplicateID = ni.m_duplicateID;
+                    if (ni.m_nodeMappedFrom != null)
+                        ni.m_nodeMappedFrom.MappingTargetDuplicateID = ni.m_duplicateID;
 
                     // Removing at index i and re-adding under the lower key keeps the SortedList
                     // keys equal to the new IDs.
