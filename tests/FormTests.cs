@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
@@ -265,6 +266,149 @@ namespace FormatDefinition.Tests
 			Assert.Equal(((MappingOperand)plain.MappingOperands.GetByIndex(0)).Value, ((MappingOperand)spaced.MappingOperands.GetByIndex(0)).Value);
 			Assert.Equal(2, ((MappingFunction)spaced.MappingOperands.GetByIndex(1)).MappingOperands.Count);
 			Assert.True(MappingFunctionParser.Validate("concat('a', 'b') ", null));
+			Assert.Equal(2, ((MappingFunction)Parse("concat(substring('bc', 1) , 'a')")).MappingOperands.Count);
+			MappingFunction quoted = (MappingFunction)Parse("concat('a\"', \"b'\", 'it''s')");
+			Assert.Equal(new[] { "a\"", "b'", "it's" }, quoted.MappingOperands.Values.Cast<MappingOperand>().Select(o => o.Value));
+		}
+
+		[Fact]
+		public void PreviewMapsTextsThatHoldQuotes()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				IMappingTargetManager targets = fdt.FormatRoot.MappingTargetManager;
+				string statement = "BankStatements\\BankStatement";
+				NormalNode hdr = Add(fdt.FormatRoot, NodeType.NORMALSEG, "HDR[^\\r\\n]*");
+				hdr.HasMapping = true;
+				Segment seg = (Segment)hdr;
+				Assert.True(targets.BuildMappingStructure(ref seg, statement));
+				Func<string, Field> mapped = name =>
+				{
+					Field f = (Field)Add(hdr, NodeType.NORMALFLD, "\\d+");
+					f.HasMapping = true;
+					f.MappingTargetOffset = -1;
+					f.MappingTargetTable = statement;
+					f.MappingTargetField = statement + "\\" + name;
+					return f;
+				};
+				Field account = mapped("AccountNumber"), number = mapped("StatementNumber");
+				account.MappingUseConstant = true;
+				account.MappingConstantValue = "O'Neil \"Bank\"";
+				number.MappingMethod = "concat('it''s', \"!\")";
+				foreach (Field f in new[] { account, number })
+				{
+					Field fld = f;
+					Assert.True(targets.BuildMappingStructure(ref fld, statement, fld.MappingTargetField));
+				}
+				fdt.FormatRoot.GenerateAllRegex();
+				string popup = null;
+				Ui.Answer("MessageBoxForm", DialogResult.OK, f => popup = "shown");
+				FormDataView fdv = new FormDataView(fdt, "HDR 42\r\n", null);
+				fdv.Show();
+				Application.DoEvents();
+				Assert.Null(popup);
+				System.Data.DataRow row = ((System.Data.DataSet)((DataGrid)Ui.Get(fdv, "dgData")).DataSource).Tables["BankStatement"].Rows[0];
+				Assert.Equal("O'Neil \"Bank\"", row["AccountNumber"]);
+				Assert.Equal("it's!", row["StatementNumber"]);
+				fdv.Dispose();
+			});
+		}
+
+		[Fact]
+		public void PreviewDetailsWithoutMappingLeavesTheFlatTable()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				Add(Add(fdt.FormatRoot, NodeType.NORMALSEG, "ROW[^\\r\\n]*"), NodeType.NORMALFLD, "\\d+");
+				fdt.FormatRoot.GenerateAllRegex();
+				MappingTargetManager.OpenMappingFunction = false;
+				try
+				{
+					FormDataView fdv = new FormDataView(fdt, "ROW 1\r\nROW 2\r\n", null);
+					fdv.Show();
+					Application.DoEvents();
+					DataGrid grid = (DataGrid)Ui.Get(fdv, "dgData");
+					Assert.Equal(2, ((System.Data.DataTable)grid.DataSource).Rows.Count);
+					grid.CurrentCell = new DataGridCell(0, 0);
+					((Button)Ui.Get(fdv, "btnDetails")).PerformClick();
+					Assert.IsType<System.Data.DataTable>(grid.DataSource);
+					fdv.Dispose();
+				}
+				finally
+				{
+					MappingTargetManager.OpenMappingFunction = true;
+				}
+			});
+		}
+
+		[Fact]
+		public void FileViewReadsUtf16ByItsByteOrderMark()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				FileViewUserCtrl view = (FileViewUserCtrl)Ui.Get(fdt, "ucFileView");
+				string path = Path.GetTempFileName();
+				Func<System.Text.Encoding, bool, int, string> read = (encoding, mark, codePage) =>
+				{
+					File.WriteAllBytes(path, (mark ? encoding.GetPreamble() : new byte[0]).Concat(encoding.GetBytes("AB")).ToArray());
+					Ui.Call(view, "LoadFile", path, codePage);
+					return view.SampleBankStatement;
+				};
+				Assert.Equal("AB", read(System.Text.Encoding.BigEndianUnicode, true, 70000));
+				Assert.Equal("AB", read(System.Text.Encoding.Unicode, true, 70000));
+				Assert.Equal("AB", read(System.Text.Encoding.Unicode, false, 70002));
+				Assert.Equal("AB", read(System.Text.Encoding.BigEndianUnicode, true, 70001));
+				File.Delete(path);
+			});
+		}
+
+		[Fact]
+		public void ClosingKeepsTheWindowWhenTheSaveIsCancelled()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				Ui.Answer("MessageBoxForm", DialogResult.Yes, box => Ui.Answer("DialogForm", DialogResult.Cancel, null));
+				fdt.Close();
+				Assert.False(fdt.IsDisposed);
+				Assert.True(fdt.Visible);
+			});
+		}
+
+		[Fact]
+		public void LengthBoxesTakeWholeNumbersAndOneComma()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				object tabs = Ui.Get(fdt, "ucNodeInfoTabCtrl");
+				object fileSetting = Ui.Get(tabs, "ucFileSetting");
+				TextBox lineLength = (TextBox)Ui.Get(fileSetting, "txtLineLength");
+				lineLength.Text = "80";
+				// as a paste, past the key filter
+				lineLength.Text = "80x";
+				Assert.Equal(80, (int)Ui.Call(fileSetting, "get_FixedLineLenth"));
+
+				foreach (string attributes in new[] { "ucSegGrpAttr", "ucNormSegAttr", "ucNormFldAttr" })
+					foreach (string name in new[] { "txtboxLen", "txtboxLenFromPos" })
+					{
+						object attr = Ui.Get(tabs, attributes);
+						TextBox box = (TextBox)Ui.Get(attr, name);
+						box.Text = "";
+						foreach (char c in ",,5")
+						{
+							KeyPressEventArgs key = new KeyPressEventArgs(c);
+							box.SelectionStart = box.Text.Length;
+							Ui.Call(attr, name + "_KeyPress", box, key);
+							if (!key.Handled)
+								box.Text += c;
+						}
+						Assert.Equal(",5", box.Text);
+					}
+			});
 		}
 	}
 }

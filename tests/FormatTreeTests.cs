@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 using FormatDefinition.Data;
@@ -59,6 +60,90 @@ namespace FormatDefinition.Tests
 					fdt.FormatRoot.MappingTargetManager.GetTables().Cast<string>());
 				Assert.Contains("BankStatements\\BankStatement\\Rows\\BankStatementRow\\Amount",
 					fdt.FormatRoot.MappingTargetManager.GetFieldsInTable("BankStatements\\BankStatement\\Rows\\BankStatementRow").Cast<string>());
+			});
+		}
+
+		[Fact]
+		public void DuplicatedTargetTableIsRegisteredBesideFoldersAndFields()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				string xml = Path.GetTempFileName();
+				File.WriteAllText(xml, "<MappingTargets><target><BankStatements abstract=\"true\"><Note/><BankStatement><Amount/></BankStatement>"
+					+ "<Extra abstract=\"true\"><Text/></Extra></BankStatements></target></MappingTargets>");
+				MappingTargetManager targets = new MappingTargetManager(xml, fdt.FormatRoot);
+				File.Delete(xml);
+				string table = "BankStatements\\BankStatement";
+				Segment first = (Segment)FormTests.Add(fdt.FormatRoot, NodeType.NORMALSEG, "A");
+				Segment second = (Segment)FormTests.Add(fdt.FormatRoot, NodeType.NORMALSEG, "B");
+				Assert.True(targets.BuildMappingStructure(ref first, table));
+				// the second segment asks for a copy of the table, which lands before the folder Extra
+				Ui.Answer("FormMappingAction", DialogResult.No, null);
+				Assert.True(targets.BuildMappingStructure(ref second, table));
+				Assert.Equal(table + "(1)", second.MappingTargetTable);
+				Assert.Equal(new[] { table, table + "(1)" }, targets.GetTables().Cast<string>());
+				Assert.Equal(new[] { table + "(1)\\Amount" }, targets.GetFieldsInTable(table + "(1)").Cast<string>());
+				Assert.True(((System.Collections.Hashtable)Ui.Get(targets, "m_htTargetNodes")).Contains("BankStatements\\Extra"));
+
+				// Removing a copy renumbers a later one that has no source yet.
+				NodeInfo head = new NodeInfo(MappingTargetType.STRUCTURE, "Row");
+				TreeNode copy1 = new TreeNode(), copy2 = new TreeNode();
+				NodeInfo removed = head.Duplicate(copy1);
+				removed.NodeMappingFrom = (NormalNode)first;
+				head.Duplicate(copy2);
+				Assert.True(removed.AdjustDuplicates());
+				Assert.Equal("Row(1)", copy2.Text);
+			});
+		}
+
+		[Fact]
+		public void MappingRuleKeepsEachFieldsSourceAndIsWrittenToThePathGiven()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				Root root = fdt.FormatRoot;
+				string statement = "BankStatements\\BankStatement";
+				NormalNode seg = FormTests.Add(root, NodeType.NORMALSEG, "HDR");
+				seg.HasMapping = true;
+				seg.MappingTargetTable = statement;
+				Func<string, int, Field> mapped = (field, offset) =>
+				{
+					Field f = (Field)FormTests.Add(seg, NodeType.NORMALFLD, "\\d+");
+					f.HasMapping = true;
+					f.MappingTargetTable = statement;
+					f.MappingTargetField = statement + "\\" + field;
+					f.MappingTargetOffset = offset;
+					return f;
+				};
+				Field plain = mapped("AccountNumber", -1);
+				mapped("AccountNumber", 2);
+				Field currency = mapped("Currency", -1);
+				root.MappingTargetManager.BuildMappingStructure();
+				TreeNode target = ((MappingTargetManager)root.MappingTargetManager).m_tvTarget.Nodes[0].Nodes[0];
+				Assert.Same(plain, ((NodeInfo)target.Nodes[0].Tag).NodeMappingFrom);
+				Assert.Same(currency, ((NodeInfo)target.Nodes[3].Tag).NodeMappingFrom);
+
+				string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xsl");
+				root.MappingTargetManager.GenerateMappingRule(path);
+				XmlDocument rule = new XmlDocument();
+				rule.Load(path);
+				File.Delete(path);
+				Assert.Equal("stylesheet", rule.DocumentElement.LocalName);
+
+				// A source path with no bound ancestor fails instead of looping.
+				Exception error = null;
+				System.Threading.Thread generate = new System.Threading.Thread(() =>
+				{
+					try { new MappingOperand(OperandType.NODE, "/X/Y").GenerateMappingRule(new XmlDocument().CreateElement("r"), new System.Collections.Hashtable(), new System.Collections.ArrayList()); }
+					catch (Exception e) { error = e; }
+				});
+				generate.Name = Guid.NewGuid().ToString();
+				generate.IsBackground = true;
+				generate.Start();
+				Assert.True(generate.Join(TimeSpan.FromSeconds(10)));
+				Assert.IsType<ArgumentOutOfRangeException>(error);
 			});
 		}
 
@@ -143,6 +228,86 @@ namespace FormatDefinition.Tests
 				edit(seg2.Nodes[0], "miDelete");
 				Assert.Equal("1/1", children(seg2));
 				Assert.Same(seg2, tree.SelectedNode);
+			});
+		}
+
+		[Fact]
+		public void FormatWithAPartThatCannotBeReadDoesNotOpen()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				FormTests.Add(fdt.FormatRoot, NodeType.NORMALSEG, "A");
+				fdt.FormatRoot.FormatCode = "BAD";
+				string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bfp");
+				fdt.FormatRoot.SaveFormatTree(path);
+				string saved = File.ReadAllText(path);
+				Assert.Contains("<Encoding>28591</Encoding>", saved);
+				File.WriteAllText(path, saved.Replace("<Encoding>28591</Encoding>", "<Encoding>Latin-1</Encoding>"));
+				FormatTreeUserCtrl ctrl = (FormatTreeUserCtrl)Ui.Get(fdt, "ucFormatTree");
+				Assert.False(ctrl.OpenFormatTree(path));
+				File.Delete(path);
+			});
+		}
+
+		[Fact]
+		public void DragOverRefusesToMoveANodeIntoItsOwnSubtree()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				FormatTreeUserCtrl ctrl = (FormatTreeUserCtrl)Ui.Get(fdt, "ucFormatTree");
+				TreeView tree = ctrl.TreeView;
+				IData group = fdt.FormatRoot.AddChildNode(NodeType.SEGGROUP);
+				TreeNode groupNode = new TreeNode(group.Name, NodeType.SEGGROUP, NodeType.SEGGROUP);
+				groupNode.Tag = group;
+				tree.Nodes[0].Nodes.Add(groupNode);
+				IData seg = group.AddChildNode(NodeType.NORMALSEG);
+				TreeNode segNode = new TreeNode(seg.Name, NodeType.NORMALSEG, NodeType.NORMALSEG);
+				segNode.Tag = seg;
+				groupNode.Nodes.Add(segNode);
+				tree.ExpandAll();
+				Application.DoEvents();
+				Func<int, DragDropEffects> dragGroupOverItsSegment = keyState =>
+				{
+					System.Drawing.Rectangle b = segNode.Bounds;
+					System.Drawing.Point p = tree.PointToScreen(new System.Drawing.Point(b.X + b.Width / 2, b.Y + b.Height / 2));
+					DragEventArgs args = new DragEventArgs(new DataObject(groupNode), keyState, p.X, p.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
+					Ui.Call(ctrl, "tvFormatTree_DragOver", tree, args);
+					return args.Effect;
+				};
+				Assert.Equal(DragDropEffects.None, dragGroupOverItsSegment(0));
+				// with Ctrl a copy may still go there
+				Assert.Equal(DragDropEffects.Copy, dragGroupOverItsSegment(8));
+			});
+		}
+
+		[Fact]
+		public void KeywordsAndTextsKeepWhatIsTyped()
+		{
+			Ui.Run(fdt =>
+			{
+				fdt.miNew_Click(null, EventArgs.Empty);
+				NormalNode seg = (NormalNode)fdt.FormatRoot.AddChildNode(NodeType.NORMALSEG);
+				seg.LocatingOption = LocatingOptions.KEYWORD;
+				seg.StartingKeyword = ":X{2}";
+				// "\t" is the tab symbol that Insert > Symbols writes
+				seg.EndingKeyword = "\\t";
+				seg.LengthWhenKeyword = 8;
+				seg.MaxLengthWhenKeyword = -1;
+				seg.GenerateConversionRule();
+				Assert.Equal(":X{2}bc\t", Regex.Match("a:X{2}bc\tz", seg.Regex).Value);
+				Assert.Equal("", Regex.Match("a:X{2}b\tz", seg.Regex).Value);
+
+				Assert.Equal("a&quot;b", XmlEscaping.Escape("a\"b"));
+				Assert.Equal("a\"b", XmlEscaping.Unescape("a&quot;b"));
+
+				TechnicalField calc = (TechnicalField)seg.AddChildNode(NodeType.TECHFLD);
+				calc.ReferedNodeID = seg.NodeID;
+				calc.CalculationType = CalculationType.SUM;
+				TechnicalField copy = (TechnicalField)calc.Clone();
+				Assert.Equal(seg.NodeID, copy.ReferedNodeID);
+				Assert.Equal(CalculationType.SUM, copy.CalculationType);
 			});
 		}
 

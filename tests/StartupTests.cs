@@ -66,6 +66,17 @@ namespace FormatDefinition.Tests
 			for (int i = 0; i < 100 && !opened.IsDisposed; i++)
 				Thread.Sleep(100);
 			Assert.True(opened.IsDisposed);
+			for (int i = 0; i < 100 && Startup.AllFDForms.Count > before; i++)
+				Thread.Sleep(100);
+			Assert.Equal(before, Startup.AllFDForms.Count);
+		}
+
+		[Fact]
+		public void OtherHostEventsLeaveTheAddOnRunning()
+		{
+			SAPbouiCOM.Application app = StartAddOn();
+			Ui.Call(typeof(Startup), "SBO_Application_AppEvent", BoAppEventTypes.aet_CompanyChanged);
+			Assert.True(app.Menus.Item("4864").SubMenus.Exists("FDSubMenu"));
 		}
 
 		[Fact]
