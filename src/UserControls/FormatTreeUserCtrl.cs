@@ -938,8 +938,8 @@ namespace FormatDefinition.UserControls
 		}
 		/// <summary>
 		/// A drop inserts the dragged node before the target, as a sibling under the target's
-		/// parent. DragOver has already refused drops on the Root and drops the parent cannot
-		/// contain.
+		/// parent. DragOver has already refused drops on the Root, drops the parent cannot
+		/// contain and moves into the dragged node's own subtree.
 		/// </summary>
 		private void tvFormatTree_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
 		{
