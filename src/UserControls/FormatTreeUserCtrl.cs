@@ -1078,9 +1078,9 @@ namespace FormatDefinition.UserControls
 				}
 
 				// A node can not be moved into its own subtree.
-				for( TreeNode receiver = targetNode.Parent; receiver != null; receiver = receiver.Parent )
+				for( TreeNode receiver = targetNode.Parent; receiver != null && e.Effect == DragDropEffects.Move; receiver = receiver.Parent )
 				{
-					if( receiver == draggedNode && e.Effect == DragDropEffects.Move )
+					if( receiver == draggedNode )
 					{
 						e.Effect = DragDropEffects.None;
 						return;
