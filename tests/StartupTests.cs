@@ -59,9 +59,12 @@ namespace FormatDefinition.Tests
 					if (f is FormWelcome)
 						welcome = (FormWelcome)f;
 			}
+			// The window is closed only once it has been shown: a close while its Load still runs
+			// leaves its message loop waiting.
+			ManualResetEvent shown = new ManualResetEvent(false);
+			opened.Invoke((System.Windows.Forms.MethodInvoker)(() => opened.Shown += delegate { shown.Set(); }));
 			welcome.Invoke((System.Windows.Forms.MethodInvoker)(() => welcome.Close()));
-			for (int i = 0; i < 100 && welcome.Visible; i++)
-				Thread.Sleep(100);
+			Assert.True(shown.WaitOne(10000));
 			opened.Invoke((System.Windows.Forms.MethodInvoker)(() => opened.Close()));
 			for (int i = 0; i < 100 && !opened.IsDisposed; i++)
 				Thread.Sleep(100);
