@@ -132,6 +132,14 @@ namespace FormatDefinition.Tests
 				File.Delete(path);
 				Assert.Equal("stylesheet", rule.DocumentElement.LocalName);
 
+				// A method naming a reference number that no node holds is reported, not dropped.
+				Field named = mapped("Currency", -1);
+				named.MappingMethod = "%R1";
+				bool shown = false;
+				Ui.Answer("MessageBoxForm", DialogResult.OK, box => shown = true);
+				root.MappingTargetManager.BuildMappingStructure();
+				Assert.True(shown);
+
 				// A source path with no bound ancestor fails instead of looping.
 				Exception error = null;
 				System.Threading.Thread generate = new System.Threading.Thread(() =>
@@ -347,6 +355,8 @@ namespace FormatDefinition.Tests
 				string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bfp");
 				try
 				{
+					// A tree that cannot be written keeps its own error, which the save shows.
+					Assert.Throws<UnauthorizedAccessException>(() => root.SaveFormatTree(Path.GetTempPath()));
 					root.SaveFormatTree(path);
 					IData loaded = Root.LoadFormatTreeFromXML(path);
 					Assert.NotNull(loaded);

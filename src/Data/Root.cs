@@ -308,6 +308,7 @@ namespace FormatDefinition.Data
 		public void SaveFormatTree(string path)
 		{
 			StreamWriter sw = null;
+			bool written = false;
 			try
 			{
 				// Format type can only be UTF-8.
@@ -355,6 +356,7 @@ namespace FormatDefinition.Data
 
 				wt.WriteEndDocument();
 				wt.Flush();
+				written = true;
 			}
 			catch (IOException exp)
 			{
@@ -375,8 +377,9 @@ namespace FormatDefinition.Data
 					sw.Close();
 				}
 
-				// generate real rules from bfp.xml; a save whose rules cannot be written fails
-				if (!this.GenerateRules(path))
+				// generate real rules from bfp.xml; a save whose rules cannot be written fails, while
+				// a save whose tree could not be written keeps its own error
+				if (!this.GenerateRules(path) && written)
 					throw new IOException("The rules of '" + path + "' could not be generated.");
 			}
 		}

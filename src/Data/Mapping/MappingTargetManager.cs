@@ -759,6 +759,9 @@ namespace FormatDefinition.Data.Mapping
 			}
 			catch (System.Exception e)
 			{
+				// A method that does not parse goes on to BuildMappingStructure(), which shows it.
+				if (e is MappingFunctionParseException || e is SystemParameterNotFoundException || e is ReferenceNumberNotFoundException)
+					throw;
 				FormFDT form = Startup.AllFDForms[Thread.CurrentThread.Name] as FormFDT;
 				if (form != null)
 				{
