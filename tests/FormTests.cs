@@ -362,6 +362,14 @@ namespace FormatDefinition.Tests
 				Assert.Equal("AB", read(System.Text.Encoding.Unicode, false, 70002));
 				Assert.Equal("AB", read(System.Text.Encoding.BigEndianUnicode, true, 70001));
 				File.Delete(path);
+
+				// A file that is gone when the encoding changes is reported as such, not as a wrong
+				// encoding.
+				string shown = null;
+				Ui.Answer("MessageBoxForm", DialogResult.OK, box => shown = (string)Ui.Get(box, "msgbox_text"));
+				view.RefreshFileView(1252);
+				Assert.Equal("", view.SampleBankStatement);
+				Assert.Contains(Path.GetFileName(path), shown);
 			});
 		}
 

@@ -193,11 +193,14 @@ namespace FormatDefinition.Data
 				}
 				sb.Append(tr.ReadToEnd());
 			}
-			catch
+			catch (System.Exception e)
 			{
+				// A file that cannot be opened or read is reported with its own reason, not as a
+				// wrong encoding.
+				bool bFileError = e is IOException || e is System.UnauthorizedAccessException;
 				string msg = string.Format(rm.GetString("FD_TXT_WRONG_ENCODING_100"), rm.GetString("FD_TXT_ENCODING_"
 					+ encode.ToString() +"_60"));
-				ExceptionHelper.PopupErrorMessage(msg);
+				ExceptionHelper.PopupErrorMessage(bFileError ? e.Message : msg);
 				FormFDT main = Startup.AllFDForms[Thread.CurrentThread.Name] as FormFDT;
 				if (main != null)
 				{
@@ -205,7 +208,7 @@ namespace FormatDefinition.Data
 					CultureInfo us = new CultureInfo("en");
 					msg = rm.GetString("FD_TXT_WRONG_ENCODING_100", us);
 					msg = string.Format(msg, rm.GetString("FD_TXT_ENCODING_" + encode.ToString()	+"_60", us));
-					main.FDLogger.Write(msg, TraceLevel.Error);
+					main.FDLogger.Write(bFileError ? e.ToString() : msg, TraceLevel.Error);
 				}
 			}
 			finally

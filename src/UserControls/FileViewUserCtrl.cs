@@ -305,7 +305,8 @@ namespace FormatDefinition.UserControls
 
 		private void LoadFile(string path, int codePage)
 		{
-			BeginProgress(new System.IO.FileInfo(path).Length);
+			// A file that is gone is reported by ReadFile.
+			BeginProgress(System.IO.File.Exists(path) ? new System.IO.FileInfo(path).Length : 0);
 			try
 			{
 				m_text = EncodingUtil.ReadFile(path, codePage, m_frmFDT.FDResourceManager);
