@@ -379,7 +379,16 @@ namespace FormatDefinition.Tests
 			Ui.Run(fdt =>
 			{
 				fdt.miNew_Click(null, EventArgs.Empty);
-				Ui.Answer("MessageBoxForm", DialogResult.Yes, box => Ui.Answer("DialogForm", DialogResult.Cancel, null));
+				// Mono's save dialog lists the folder on a worker thread that fails when the dialog is
+				// gone before it ends, so the dialog stays open for a moment.
+				Ui.Answer("MessageBoxForm", DialogResult.Yes, box => Ui.Answer("DialogForm", DialogResult.Cancel, dialog =>
+				{
+					for (int i = 0; i < 50; i++)
+					{
+						Application.DoEvents();
+						System.Threading.Thread.Sleep(20);
+					}
+				}));
 				fdt.Close();
 				Assert.False(fdt.IsDisposed);
 				Assert.True(fdt.Visible);

@@ -8,10 +8,29 @@ namespace FormatDefinition.Tests
 	/// <summary>
 	/// Starts the add-on once, as the host starts it, against the host client stand-in.
 	/// </summary>
-	public class StartupTests
+	public class StartupTests : IClassFixture<StartupTests.HostParking>
 	{
 		static readonly object s_lock = new object();
 		static SAPbouiCOM.Application s_app;
+
+		/// <summary>
+		/// Under Mono, Xlib can crash when the host's thread handles events while a window of a
+		/// later test is made on another thread, so the host's thread is parked once these tests
+		/// are done.
+		/// </summary>
+		public class HostParking : IDisposable
+		{
+			public void Dispose()
+			{
+				if (s_app != null)
+					Host(s_app).BeginInvoke((System.Windows.Forms.MethodInvoker)(() => Thread.Sleep(Timeout.Infinite)));
+			}
+		}
+
+		static System.Windows.Forms.Form Host(SAPbouiCOM.Application app)
+		{
+			return (System.Windows.Forms.Form)Ui.Get(app, "m_window");
+		}
 
 		static SAPbouiCOM.Application StartAddOn()
 		{
@@ -87,7 +106,8 @@ namespace FormatDefinition.Tests
 		{
 			SAPbouiCOM.Application app = StartAddOn();
 			SAPbouiCOM.MenuItem before = app.Menus.Item("FDSubMenu");
-			app.SetLanguage(BoLanguages.ln_German);
+			// The host raises its events on its own thread.
+			Host(app).Invoke((System.Windows.Forms.MethodInvoker)(() => app.SetLanguage(BoLanguages.ln_German)));
 			Assert.Equal(BoLanguages.ln_German, app.Language);
 			Assert.True(app.Menus.Item("4864").SubMenus.Exists("FDSubMenu"));
 			Assert.NotSame(before, app.Menus.Item("FDSubMenu"));
