@@ -186,6 +186,14 @@ namespace SAPbouiCOM
 			m_window.ClientSize = new System.Drawing.Size(320, 40);
 			m_window.Controls.Add(label);
 			m_window.FormClosed += delegate { RaiseAppEvent(BoAppEventTypes.aet_ShutDown); };
+			// The host client runs in a process of its own, so the add-on's Application.Exit never
+			// closes it. Mono calls Application.Exit when an exception reaches a window's message
+			// loop or Load on any thread, and that would dispose this window too.
+			m_window.FormClosing += delegate(object sender, FormClosingEventArgs e)
+			{
+				if (e.CloseReason == CloseReason.ApplicationExitCall)
+					e.Cancel = true;
+			};
 			m_window.Show();
 
 			m_hostThread = Thread.CurrentThread;

@@ -16,14 +16,25 @@ namespace FormatDefinition.Tests
 		/// <summary>
 		/// Under Mono, Xlib can crash when the host's thread handles events while a window of a
 		/// later test is made on another thread, so the host's thread is parked once these tests
-		/// are done.
+		/// are done, also when one of them failed.
 		/// </summary>
 		public class HostParking : IDisposable
 		{
 			public void Dispose()
 			{
-				if (s_app != null)
-					Host(s_app).BeginInvoke((System.Windows.Forms.MethodInvoker)(() => Thread.Sleep(Timeout.Infinite)));
+				SAPbouiCOM.Application app = s_app ?? (SAPbouiCOM.Application)Ui.Get(typeof(Startup), "SBO_Application");
+				if (app == null)
+					return;
+				Thread host = (Thread)Ui.Get(app, "m_hostThread");
+				// Without its window the host's thread waits in its message loop, which raises Idle
+				// (under Mono one event for all threads); with it, the thread handles its own messages.
+				System.Windows.Forms.Application.Idle += delegate
+				{
+					if (Thread.CurrentThread == host)
+						Thread.Sleep(Timeout.Infinite);
+				};
+				if (Host(app).IsHandleCreated)
+					Host(app).BeginInvoke((System.Windows.Forms.MethodInvoker)(() => Thread.Sleep(Timeout.Infinite)));
 			}
 		}
 
