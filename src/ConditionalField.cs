@@ -153,7 +153,7 @@ namespace FormatDefinition {
                 Node nd = null;
 
                 switch (nodeType) {
-                    case 5:
+                    case NodeType.ATOMFLD:
 						// The current seed becomes the new child's index, and then the seed goes
 						// up by one. For example, seed 3 gives an atom with index 3 and leaves the
 						// seed at 4. The seed is saved, so numbering continues after a reload.

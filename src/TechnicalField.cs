@@ -63,22 +63,22 @@ namespace FormatDefinition {
                         // as 4 again.
                         switch (e.SelectSingleNode("CalculationMethod/CalculationType").InnerText) {
                             case "SumOfValue":
-                                CalculationType = 1;
+                                CalculationType = Data.CalculationType.SUM;
                                 break;
                             case "NumberOfOccurrence":
-                                CalculationType = 2;
+                                CalculationType = Data.CalculationType.OCCURRENCE;
                                 break;
                             case "SumOfAbsValue":
-                                CalculationType = 3;
+                                CalculationType = Data.CalculationType.ABS_SUM;
                                 break;
                             default:
-                                CalculationType = 4;
+                                CalculationType = Data.CalculationType.NONE;
                                 break;
                         }
                     }
                     else {
                         ReferedNodeID = "";
-                        CalculationType = 4;
+                        CalculationType = Data.CalculationType.NONE;
                     }
 
                     // Setp 9: get the validation conditions of this field
@@ -138,13 +138,13 @@ namespace FormatDefinition {
                 wt.WriteElementString("ReferenceID", ReferedNodeID.ToString());
 
                 switch (CalculationType) {
-                    case 1:
+                    case Data.CalculationType.SUM:
                         wt.WriteElementString("CalculationType", "SumOfValue");
                         break;
-                    case 2:
+                    case Data.CalculationType.OCCURRENCE:
                         wt.WriteElementString("CalculationType", "NumberOfOccurrence");
                         break;
-                    case 3:
+                    case Data.CalculationType.ABS_SUM:
                         wt.WriteElementString("CalculationType", "SumOfAbsValue");
                         break;
                     default:

@@ -524,9 +524,9 @@ namespace FormatDefinition.Data
 			bool result = false;
 			switch (n1.DataType)
 			{
-				case (int) NodeType.ROOT:
-					if (n2.DataType == (int) NodeType.SEGGROUP
-						|| n2.DataType == (int) NodeType.NORMALSEG)
+				case NodeType.ROOT:
+					if (n2.DataType == NodeType.SEGGROUP
+						|| n2.DataType == NodeType.NORMALSEG)
 					{
 						result = true;
 					}
@@ -537,19 +537,19 @@ namespace FormatDefinition.Data
 					}
 
 					break;
-				case (int) NodeType.SEGGROUP:
-					if (n2.DataType == (int) NodeType.SEGGROUP 
-						|| n2.DataType == (int) NodeType.NORMALSEG)
+				case NodeType.SEGGROUP:
+					if (n2.DataType == NodeType.SEGGROUP 
+						|| n2.DataType == NodeType.NORMALSEG)
 					{
 						result = true;
 					}
 					else
 						result = false;
 					break;
-				case (int) NodeType.NORMALSEG:
-					if (n2.DataType == (int) NodeType.CONFLD 
-						|| n2.DataType == (int) NodeType.NORMALFLD
-						|| n2.DataType == (int) NodeType.TECHFLD)
+				case NodeType.NORMALSEG:
+					if (n2.DataType == NodeType.CONFLD 
+						|| n2.DataType == NodeType.NORMALFLD
+						|| n2.DataType == NodeType.TECHFLD)
 					{
 						result = true;
 					}
@@ -558,11 +558,11 @@ namespace FormatDefinition.Data
 						result = false;
 					}
 					break;
-				case (int) NodeType.NORMALFLD:
+				case NodeType.NORMALFLD:
 					result = false;
 					break;
-				case (int) NodeType.CONFLD:
-					if (n2.DataType == (int) NodeType.ATOMFLD)
+				case NodeType.CONFLD:
+					if (n2.DataType == NodeType.ATOMFLD)
 					{
 						result = true;
 					}
@@ -571,10 +571,10 @@ namespace FormatDefinition.Data
 						result = false;
 					}
 					break;
-				case (int) NodeType.ATOMFLD:
+				case NodeType.ATOMFLD:
 					result = false;
 					break;
-				case (int) NodeType.TECHFLD:
+				case NodeType.TECHFLD:
 					result = false;
 					break;
 			}
@@ -688,7 +688,7 @@ namespace FormatDefinition.Data
 			string regex = ""; // regex for positive
 
 			// Calculated fields return "" and keep the cleared Regex.
-			if (DataType == (int) NodeType.TECHFLD)
+			if (DataType == NodeType.TECHFLD)
 			{
 				return "";
 			}
@@ -884,7 +884,7 @@ namespace FormatDefinition.Data
 			m_id = "N-" + Guid.NewGuid().ToString().ToUpper();
 			m_name = Utility.Clone(src.m_name);
 			m_seed = src.m_seed;
-			m_index = (int) src.m_index;
+			m_index = src.m_index;
 			m_desc = Utility.Clone(src.m_desc);
 			m_refID = "";
 			m_isMandatory = src.m_isMandatory;

@@ -21,7 +21,7 @@ namespace FormatDefinition.Data
             : base(name)
         {
             // The type code tells the base class and the UI which kinds of child are allowed.
-            this.m_type = (int)NodeType.NORMALSEG;
+            this.m_type = NodeType.NORMALSEG;
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace FormatDefinition.Data
         public NormalSegment(string name, int index)
             : base(name, index)
         {
-            this.m_type = (int)NodeType.NORMALSEG;
+            this.m_type = NodeType.NORMALSEG;
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace FormatDefinition.Data
         {
             try
             {
-                this.m_type = (int)NodeType.NORMALSEG;
+                this.m_type = NodeType.NORMALSEG;
 
                 if (e.SelectSingleNode("NodeID") != null)
                 {
@@ -198,17 +198,17 @@ namespace FormatDefinition.Data
             Node tmpNode = null;
             switch (nodeType)
             {
-                case (int)NodeType.NORMALFLD:
+                case NodeType.NORMALFLD:
                     // The child takes the current seed as its index, then the seed increments.
                     // Seed 5 gives index 5 and leaves the seed at 6.
                     tmpNode = new NormalField(this.Root.DefaultNameOfNormalField, this.m_seed++);
                     Node.Bind(this, tmpNode);
                     break;
-                case (int)NodeType.CONFLD:
+                case NodeType.CONFLD:
                     tmpNode = new ConditionalField(this.Root.DefaultNameOfConditionalField, this.m_seed++);
                     Node.Bind(this, tmpNode);
                     break;
-                case (int)NodeType.TECHFLD:
+                case NodeType.TECHFLD:
                     tmpNode = new TechnicalField(this.Root.DefaultNameOfTechnicalField, this.m_seed++);
                     Node.Bind(this, tmpNode);
                     break;

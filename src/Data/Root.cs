@@ -208,14 +208,14 @@ namespace FormatDefinition.Data
 		public override IData AddChildNode(int nodeType)
 		{
 			Node node = null;
-			if (nodeType == (int) NodeType.NORMALSEG)
+			if (nodeType == NodeType.NORMALSEG)
 			{
 				// The seed is post-incremented, so each new child takes the current value and the
 				// next child gets the following one.
 				node = new NormalSegment(DefaultNameOfNormalSegment, m_seed ++);
 				Bind(this, node);
 			}
-			else if (nodeType == (int) NodeType.SEGGROUP)
+			else if (nodeType == NodeType.SEGGROUP)
 			{
 				node = new SegmentGroup(DefaultNameOfSegmentGroup, m_seed ++);
 				Bind(this, node);

@@ -34,7 +34,7 @@ namespace FormatDefinition.Data
             // Bottom-up is the default, so a fresh group's regex is built from its children rather
             // than from its own keyword, position or delimiter settings.
             this.LocatingOption = LocatingOptions.BOTTOMUP;
-            this.m_type = (int)NodeType.SEGGROUP;
+            this.m_type = NodeType.SEGGROUP;
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace FormatDefinition.Data
             this.m_isChildrenSequential = true;
 
             this.LocatingOption = LocatingOptions.BOTTOMUP;
-            this.m_type = (int)NodeType.SEGGROUP;
+            this.m_type = NodeType.SEGGROUP;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace FormatDefinition.Data
         {
             try
             {
-                this.m_type = (int)NodeType.SEGGROUP;
+                this.m_type = NodeType.SEGGROUP;
                 if (e.SelectSingleNode("NodeID") != null)
                 {
                     this.NodeID = e.SelectSingleNode("NodeID").InnerText;
@@ -218,13 +218,13 @@ namespace FormatDefinition.Data
             Node tmpNode = null;
             switch (nodeType)
             {
-                case (int)NodeType.NORMALSEG:
+                case NodeType.NORMALSEG:
                     // The post-increment gives the child the current seed and then advances it.
                     // With seed 3 the child gets index 3 and the seed becomes 4.
                     tmpNode = new NormalSegment(this.Root.DefaultNameOfNormalSegment, this.m_seed++);
                     Node.Bind(this, tmpNode);
                     break;
-                case (int)NodeType.SEGGROUP:
+                case NodeType.SEGGROUP:
                     tmpNode = new SegmentGroup(this.Root.DefaultNameOfSegmentGroup, this.m_seed++);
                     Node.Bind(this, tmpNode);
                     break;

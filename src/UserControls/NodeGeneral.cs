@@ -438,11 +438,11 @@ namespace FormatDefinition.UserControls
 
 			// Data type 3 shows the standard field label, 4 the conditional one, 5 the result one;
 			// any other value falls back to the calculated field label.
-			if( fld.DataType == 3 )
+			if( fld.DataType == FormatDefinition.Data.NodeType.NORMALFLD )
 				this.NodeType = m_localString_Fld;
-			else if( fld.DataType == 4 )
+			else if( fld.DataType == FormatDefinition.Data.NodeType.CONFLD )
 				this.NodeType = m_localString_ConFld;
-			else if( fld.DataType == 5 )
+			else if( fld.DataType == FormatDefinition.Data.NodeType.ATOMFLD )
 				this.NodeType = m_localString_AtomFld;
 			else 
 				this.NodeType = m_localString_TechFld;
@@ -500,7 +500,7 @@ namespace FormatDefinition.UserControls
 
 			// Data type 2 shows the standard segment label; any other value shows the segment
 			// group label.
-			if( fld.DataType == 2 )
+			if( fld.DataType == FormatDefinition.Data.NodeType.NORMALSEG )
 				this.NodeType = m_localString_Seg;
 			else
 				this.NodeType = m_localString_SegGrp;

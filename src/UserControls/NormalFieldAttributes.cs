@@ -681,7 +681,7 @@ namespace FormatDefinition.UserControls
 
 			try
 			{
-				string str = (string) this.txtboxPos.Text.Substring(0, this.txtboxPos.SelectionStart) + e.KeyChar.ToString() + this.txtboxPos.Text.Substring(this.txtboxPos.SelectionStart+this.txtboxPos.SelectionLength);
+				string str = this.txtboxPos.Text.Substring(0, this.txtboxPos.SelectionStart) + e.KeyChar.ToString() + this.txtboxPos.Text.Substring(this.txtboxPos.SelectionStart+this.txtboxPos.SelectionLength);
 				int.Parse(str);
 			}
 			catch{ e.Handled = true; }
@@ -711,7 +711,7 @@ namespace FormatDefinition.UserControls
 
 			try
 			{
-				string str = (string) this.txtboxLenFromPos.Text.Substring(0, this.txtboxLenFromPos.SelectionStart) + e.KeyChar.ToString() + this.txtboxLenFromPos.Text.Substring(this.txtboxLenFromPos.SelectionStart+this.txtboxLenFromPos.SelectionLength);
+				string str = this.txtboxLenFromPos.Text.Substring(0, this.txtboxLenFromPos.SelectionStart) + e.KeyChar.ToString() + this.txtboxLenFromPos.Text.Substring(this.txtboxLenFromPos.SelectionStart+this.txtboxLenFromPos.SelectionLength);
 				int pos = str.IndexOf(",");
 				if ( pos == -1 )
 					int.Parse(str);
@@ -1327,7 +1327,7 @@ namespace FormatDefinition.UserControls
 			// format key is looked up below. A stored type of 0 gives index -1, which clears the
 			// selection.
 			this.cboxDataType.SelectedIndex = fld.FieldDataType-1;
-			if ( fld.FieldDataType == 0 ) this.cboxDataType.SelectedIndex = -1;
+			if ( fld.FieldDataType == FieldDataTypes.NONE ) this.cboxDataType.SelectedIndex = -1;
 			this.cboxFormatString.SelectedIndex = -1;
 			
 			this.cboxFormatString.SelectedIndex = -1;

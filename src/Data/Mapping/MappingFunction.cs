@@ -302,7 +302,7 @@ namespace FormatDefinition.Data.Mapping
                 {
                     // The fragment has to be converted with node-set before /item can be selected;
                     // the namespace is declared on this element.
-                    strSelect = string.Format(@"sum(exsl:node-set(${0})/item)", htVars[(m_operands.GetByIndex(0) as IMappingUnit).ID]).ToString();
+                    strSelect = string.Format(@"sum(exsl:node-set(${0})/item)", htVars[(m_operands.GetByIndex(0) as IMappingUnit).ID]);
 
                     xeVar.SetAttribute("xmlns:exsl", "urn:schemas-microsoft-com:xslt");
                 }

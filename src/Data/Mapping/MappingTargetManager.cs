@@ -745,10 +745,10 @@ namespace FormatDefinition.Data.Mapping
 					{
 						// Data types 1 and 2 are treated as segments; every other value is cast to
 						// Field.
-						case 1:
+						case NodeType.SEGGROUP:
 							BuildMappingStructure((Segment)nn);
 							break;
-						case 2:
+						case NodeType.NORMALSEG:
 							BuildMappingStructure((Segment)nn);
 							break;
 						default:
@@ -879,10 +879,10 @@ namespace FormatDefinition.Data.Mapping
 				NormalNode nn = (NormalNode)seg.ChildList.GetByIndex(i);
 				switch (nn.DataType)
 				{
-					case 1:
+					case NodeType.SEGGROUP:
 						ComplementTargetNode((Segment)nn);
 						break;
-					case 2:
+					case NodeType.NORMALSEG:
 						ComplementTargetNode((Segment)nn);
 						break;
 					default:

@@ -361,12 +361,12 @@ namespace FormatDefinition.Data.Mapping
                         {
                             // Operator codes map as follows: 0 is =, 1 is not =, 2 is >=, 3 is <=,
                             // 4 is >, 5 is <, 10 is contains and 11 is not contains.
-                            case 0:
+                            case OperatorType.EQ:
                                 mf = new MappingFunction("equal");
                                 mf.AddOperand(1, mu1);
                                 mf.AddOperand(2, mu2);
                                 break;
-                            case 1:
+                            case OperatorType.NE:
                                 mf = new MappingFunction("not");
                                 mfInvoker = new MappingFunction("equal");
                                 mfInvoker.AddOperand(1, mu1);
@@ -374,32 +374,32 @@ namespace FormatDefinition.Data.Mapping
 
                                 mf.AddOperand(1, mfInvoker);
                                 break;
-                            case 2:
+                            case OperatorType.GE:
                                 mf = new MappingFunction("equal-or-greater");
                                 mf.AddOperand(1, mu1);
                                 mf.AddOperand(2, mu2);
                                 break;
-                            case 4:
+                            case OperatorType.GT:
                                 mf = new MappingFunction("greater");
                                 mf.AddOperand(1, mu1);
                                 mf.AddOperand(2, mu2);
                                 break;
-                            case 3:
+                            case OperatorType.LE:
                                 mf = new MappingFunction("equal-or-less");
                                 mf.AddOperand(1, mu1);
                                 mf.AddOperand(2, mu2);
                                 break;
-                            case 5:
+                            case OperatorType.LT:
                                 mf = new MappingFunction("less");
                                 mf.AddOperand(1, mu1);
                                 mf.AddOperand(2, mu2);
                                 break;
-                            case 10:
+                            case OperatorType.CS:
                                 mf = new MappingFunction("contains");
                                 mf.AddOperand(1, mu1);
                                 mf.AddOperand(2, mu2);
                                 break;
-                            case 11:
+                            case OperatorType.NS:
                                 mf = new MappingFunction("not");
                                 mfInvoker = new MappingFunction("contains");
                                 mfInvoker.AddOperand(1, mu1);
@@ -423,7 +423,7 @@ namespace FormatDefinition.Data.Mapping
                         //Contruct the logical operator
                         int op = ((Condition)alConditions[j - 1]).Operator2;
 
-                        if (op == 0)
+                        if (op == BoolRelationType.AND)
                             mfsTmp[j] = new MappingFunction("logical-and");
                         else
                             mfsTmp[j] = new MappingFunction("logical-or");
