@@ -15,7 +15,7 @@ namespace FormatDefinition
     {
         #region __Controls
 
-        private System.Windows.Forms.Panel panel1;
+        private System.Windows.Forms.Panel pnlSampleFile;
         private System.Windows.Forms.Button btnBrowseFile;
         private System.Windows.Forms.TextBox txtboxFilePath;
         private System.Windows.Forms.Label lblSampleFile;
@@ -26,8 +26,8 @@ namespace FormatDefinition
         private System.Windows.Forms.Panel pnlData;
         private System.Windows.Forms.DataGrid dgData;
         private System.Windows.Forms.ContextMenu contextMenu;
-        private System.Windows.Forms.MenuItem menuItem3;
-        private System.Windows.Forms.MenuItem menuItem5;
+        private System.Windows.Forms.MenuItem miBar1;
+        private System.Windows.Forms.MenuItem miBar0;
         private System.Windows.Forms.MenuItem miBrowse;
         private System.Windows.Forms.MenuItem miRefresh;
         private System.Windows.Forms.MenuItem miSysPara;
@@ -161,7 +161,7 @@ namespace FormatDefinition
         private void InitializeComponent()
         {
             System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(FormDataView));
-            this.panel1 = new System.Windows.Forms.Panel();
+            this.pnlSampleFile = new System.Windows.Forms.Panel();
             this.btnBrowseFile = new System.Windows.Forms.Button();
             this.txtboxFilePath = new System.Windows.Forms.TextBox();
             this.lblSampleFile = new System.Windows.Forms.Label();
@@ -174,27 +174,27 @@ namespace FormatDefinition
             this.contextMenu = new System.Windows.Forms.ContextMenu();
             this.miDetails = new System.Windows.Forms.MenuItem();
             this.miBack = new System.Windows.Forms.MenuItem();
-            this.menuItem5 = new System.Windows.Forms.MenuItem();
+            this.miBar0 = new System.Windows.Forms.MenuItem();
             this.miBrowse = new System.Windows.Forms.MenuItem();
             this.miRefresh = new System.Windows.Forms.MenuItem();
-            this.menuItem3 = new System.Windows.Forms.MenuItem();
+            this.miBar1 = new System.Windows.Forms.MenuItem();
             this.miSysPara = new System.Windows.Forms.MenuItem();
-            this.panel1.SuspendLayout();
+            this.pnlSampleFile.SuspendLayout();
             this.pnlNavigate.SuspendLayout();
             this.pnlData.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dgData)).BeginInit();
             this.SuspendLayout();
             // 
-            // panel1
+            // pnlSampleFile
             // 
-            this.panel1.Controls.Add(this.btnBrowseFile);
-            this.panel1.Controls.Add(this.txtboxFilePath);
-            this.panel1.Controls.Add(this.lblSampleFile);
-            this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
-            this.panel1.Location = new System.Drawing.Point(0, 0);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(632, 24);
-            this.panel1.TabIndex = 7;
+            this.pnlSampleFile.Controls.Add(this.btnBrowseFile);
+            this.pnlSampleFile.Controls.Add(this.txtboxFilePath);
+            this.pnlSampleFile.Controls.Add(this.lblSampleFile);
+            this.pnlSampleFile.Dock = System.Windows.Forms.DockStyle.Top;
+            this.pnlSampleFile.Location = new System.Drawing.Point(0, 0);
+            this.pnlSampleFile.Name = "pnlSampleFile";
+            this.pnlSampleFile.Size = new System.Drawing.Size(632, 24);
+            this.pnlSampleFile.TabIndex = 7;
             // 
             // btnBrowseFile
             // 
@@ -289,10 +289,10 @@ namespace FormatDefinition
             this.contextMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
                         this.miDetails,
                         this.miBack,
-                        this.menuItem5,
+                        this.miBar0,
                         this.miBrowse,
                         this.miRefresh,
-                        this.menuItem3,
+                        this.miBar1,
                         this.miSysPara});
             // 
             // miDetails
@@ -308,10 +308,10 @@ namespace FormatDefinition
             this.miBack.Text = "Back";
             this.miBack.Click += new System.EventHandler(this.miBack_Click);
             // 
-            // menuItem5
+            // miBar0
             // 
-            this.menuItem5.Index = 2;
-            this.menuItem5.Text = "-";
+            this.miBar0.Index = 2;
+            this.miBar0.Text = "-";
             // 
             // miBrowse
             // 
@@ -325,10 +325,10 @@ namespace FormatDefinition
             this.miRefresh.Text = "Refresh";
             this.miRefresh.Click += new System.EventHandler(this.miRefresh_Click);
             // 
-            // menuItem3
+            // miBar1
             // 
-            this.menuItem3.Index = 5;
-            this.menuItem3.Text = "-";
+            this.miBar1.Index = 5;
+            this.miBar1.Text = "-";
             // 
             // miSysPara
             // 
@@ -343,13 +343,13 @@ namespace FormatDefinition
             this.ClientSize = new System.Drawing.Size(632, 453);
             this.Controls.Add(this.pnlData);
             this.Controls.Add(this.pnlNavigate);
-            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.pnlSampleFile);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "FormDataView";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "SAP Business One Format Definition";
             this.Load += new System.EventHandler(this.FormDataView_Load);
-            this.panel1.ResumeLayout(false);
+            this.pnlSampleFile.ResumeLayout(false);
             this.pnlNavigate.ResumeLayout(false);
             this.pnlData.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.dgData)).EndInit();

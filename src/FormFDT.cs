@@ -24,7 +24,7 @@ namespace FormatDefinition
 	{
 		private System.Windows.Forms.MainMenu menu;
 		private System.Windows.Forms.MenuItem miFile;
-		private System.Windows.Forms.MenuItem menuItem8;
+		private System.Windows.Forms.MenuItem miBar3;
 		private System.Windows.Forms.MenuItem miExit;
 		private System.Windows.Forms.MenuItem miHelp;
 		private System.Windows.Forms.Panel pnlBody;
@@ -188,7 +188,7 @@ namespace FormatDefinition
                 return m_logger;
             }            
         }
-        private MenuItem menuItem1;
+        private MenuItem miBar4;
         private MenuItem miEnableFileView;
         private System.ComponentModel.Container components;
 		#endregion
@@ -225,7 +225,7 @@ namespace FormatDefinition
 			this.miClose = new System.Windows.Forms.MenuItem();
 			this.miBar0 = new System.Windows.Forms.MenuItem();
 			this.miDataPre = new System.Windows.Forms.MenuItem();
-			this.menuItem8 = new System.Windows.Forms.MenuItem();
+			this.miBar3 = new System.Windows.Forms.MenuItem();
 			this.miExit = new System.Windows.Forms.MenuItem();
             this.miTestMapping = new System.Windows.Forms.MenuItem();
 			this.miEdit = new System.Windows.Forms.MenuItem();
@@ -239,7 +239,7 @@ namespace FormatDefinition
 			this.miBar2 = new System.Windows.Forms.MenuItem();
 			this.miExpandAll = new System.Windows.Forms.MenuItem();
 			this.miCollapseAll = new System.Windows.Forms.MenuItem();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
+			this.miBar4 = new System.Windows.Forms.MenuItem();
 			this.miEnableFileView = new System.Windows.Forms.MenuItem();
             this.miData = new System.Windows.Forms.MenuItem();
 			this.miInsert = new System.Windows.Forms.MenuItem();
@@ -307,7 +307,7 @@ namespace FormatDefinition
             this.miClose,
             this.miBar0,
             this.miDataPre,
-            this.menuItem8,
+            this.miBar3,
             this.miExit,
             this.miTestMapping});
 			this.miFile.Text = "File";
@@ -353,10 +353,10 @@ namespace FormatDefinition
 			this.miDataPre.Text = "&Preview Data...";
 			this.miDataPre.Click += new System.EventHandler(this.miDataPre_Click);
 			// 
-			// menuItem8
+			// miBar3
 			// 
-			this.menuItem8.Index = 7;
-			this.menuItem8.Text = "-";
+			this.miBar3.Index = 7;
+			this.miBar3.Text = "-";
 			// 
 			// miExit
 			// 
@@ -369,7 +369,7 @@ namespace FormatDefinition
 			this.miTestMapping.Index = 9;
 			this.miTestMapping.Text = "Generate MRule";
 			this.miTestMapping.Visible = false;
-			this.miTestMapping.Click += new System.EventHandler(this.menuItem1_Click);
+			this.miTestMapping.Click += new System.EventHandler(this.miTestMapping_Click);
 			// 
 			// miEdit
 			// 
@@ -415,7 +415,7 @@ namespace FormatDefinition
             this.miBar2,
             this.miExpandAll,
             this.miCollapseAll,
-            this.menuItem1,
+            this.miBar4,
             this.miEnableFileView});
 			this.miView.Text = "&View";
 			this.miView.Popup += new System.EventHandler(this.miView_Popup);
@@ -449,10 +449,10 @@ namespace FormatDefinition
 			this.miCollapseAll.Text = "&Collapse All";
 			this.miCollapseAll.Click += new System.EventHandler(this.miCollapseAll_Click);
 			// 
-			// menuItem1
+			// miBar4
 			// 
-			this.menuItem1.Index = 5;
-			this.menuItem1.Text = "-";
+			this.miBar4.Index = 5;
+			this.miBar4.Text = "-";
 			// 
 			// miEnableFileView
 			// 
@@ -875,7 +875,7 @@ namespace FormatDefinition
 			//Activate the MappingTarget class
 			bool af =  MappingTargetManager.OpenMappingFunction;
             
-            #region Initianize menu items and bars
+            #region Initialize menu items and bars
 			//Set the enable/disable status of the menu items and the slide bar
 			
 			this.miSave.Enabled = false;
@@ -976,7 +976,7 @@ namespace FormatDefinition
 			m_bChanged = true;
 
 			//Update the status bar
-			DispalyStatus("");
+			DisplayStatus("");
 
 			//Hide the gray background
 			pnlBgGray.Visible = false;
@@ -1099,7 +1099,7 @@ namespace FormatDefinition
 			this.Text = m_resMngr.GetString("FD_TXT_FORMTITLE_45");
 
 			//Update the status bar
-            DispalyStatus("");
+            DisplayStatus("");
 		}
 
 		public void miOpen_Click(object sender, System.EventArgs e)
@@ -1140,7 +1140,7 @@ namespace FormatDefinition
 					this.Text = m_resMngr.GetString("FD_TXT_FORMTITLE_45") + " - " + m_savingPath.Substring(m_savingPath.LastIndexOf("\\")+1);
 
 					//Update the status bar
-                    DispalyStatus("");
+                    DisplayStatus("");
 					
 
 					//Hide the gray background
@@ -1155,7 +1155,7 @@ namespace FormatDefinition
 				{
 					MessageBox.Show(this,m_resMngr.GetString("FD_TXT_STATUS_PROJECT_CORRUPT_75"),this.Text,MessageBoxButtons.OK,MessageBoxIcon.Error,MessageBoxDefaultButton.Button1);
 					
-					DispalyStatus(m_resMngr.GetString("FD_TXT_STATUS_PROJECT_CORRUPT_75"));
+					DisplayStatus(m_resMngr.GetString("FD_TXT_STATUS_PROJECT_CORRUPT_75"));
                     FDLogger.Write("Format is corrupted and can not be opened.", TraceLevel.Error);
 				}
 				
@@ -1216,7 +1216,7 @@ namespace FormatDefinition
                 //Clear the modified flag
                 m_bChanged = false;
 
-                DispalyStatus(m_resMngr.GetString("FD_TXT_STATUS_PROJECT_SAVED_60"));
+                DisplayStatus(m_resMngr.GetString("FD_TXT_STATUS_PROJECT_SAVED_60"));
                 FDLogger.Write("Format has been saved successfully to " + m_savingPath + ".", TraceLevel.Info);
             }
             else
@@ -1245,7 +1245,7 @@ namespace FormatDefinition
                     //Save the format tree
                     if (ucFormatTree.SaveFormatTree(m_savingPath))
                     {
-                        DispalyStatus(m_resMngr.GetString("FD_TXT_STATUS_PROJECT_SAVED_60"));
+                        DisplayStatus(m_resMngr.GetString("FD_TXT_STATUS_PROJECT_SAVED_60"));
                         m_bChanged = false;
                     }
 
@@ -1653,7 +1653,7 @@ namespace FormatDefinition
         #endregion
         #endregion
 
-		public void DispalyStatus(String text)
+		public void DisplayStatus(String text)
 		{
             // Panel 0 holds status text, panel 1 the file-preview position, and panel 2 is a
             // spacer.
@@ -1708,7 +1708,7 @@ namespace FormatDefinition
 				form.pnlLeft.Width = form.Width / 5;
 		}
 
-		public void PreveiwNodeInFile()
+		public void PreviewNodeInFile()
 		{
 			if(ucFormatTree.TreeView.SelectedNode != null)
 			{
@@ -1756,7 +1756,7 @@ namespace FormatDefinition
         /// This handler is bound to miTestMapping, which is hidden. It generates rules from
         /// FormatRoot, which is null when no format is open.
         /// </summary>
-        private void menuItem1_Click(object sender, EventArgs e)// miTestMapping.Click
+        private void miTestMapping_Click(object sender, EventArgs e)
         {
             //Validate the input of the last selected node
             if (ucFormatTree.TreeView.SelectedNode != null && ucNodeInfoTabCtrl.ValidateUserInput())

@@ -125,7 +125,7 @@ namespace FormatDefinition {
                         FormatStringIndex = int.Parse(dataFormat.SelectSingleNode("FormatString").InnerText);
                     }
 
-                    // Setp 11: get the validation conditions of this field
+                    // Step 11: get the validation conditions of this field
                     Conditions.AddRange(LoadConditionsFromXML(e));
 
                     // Step 12: get the mapping information of this field
@@ -259,7 +259,7 @@ namespace FormatDefinition {
                 wt.WriteEndElement();
 
                 //write the validation conditions of this nodes in xml
-                WriteConditonsAsXML(wt);
+                WriteConditionsAsXML(wt);
                 // With no mapping the Mappings element is left out, and the loader then switches
                 // mapping off.
                 if (HasMapping) {

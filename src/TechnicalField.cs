@@ -81,7 +81,7 @@ namespace FormatDefinition {
                         CalculationType = Data.CalculationType.NONE;
                     }
 
-                    // Setp 9: get the validation conditions of this field
+                    // Step 9: get the validation conditions of this field
                     Conditions.AddRange(LoadConditionsFromXML(e));
 
                     // Step 10: get the mapping information of this field
@@ -154,7 +154,7 @@ namespace FormatDefinition {
                 wt.WriteEndElement();
 
                 //write the validation conditions of this nodes in xml
-                WriteConditonsAsXML(wt);
+                WriteConditionsAsXML(wt);
 
                 if (HasMapping) {
                     wt.WriteStartElement("Mappings");

@@ -407,7 +407,7 @@ namespace FormatDefinition.Tests
 				lineLength.Text = "80";
 				// as a paste, past the key filter
 				lineLength.Text = "80x";
-				Assert.Equal(80, (int)Ui.Call(fileSetting, "get_FixedLineLenth"));
+				Assert.Equal(80, (int)Ui.Call(fileSetting, "get_FixedLineLength"));
 
 				foreach (string attributes in new[] { "ucSegGrpAttr", "ucNormSegAttr", "ucNormFldAttr" })
 					foreach (string name in new[] { "txtboxLen", "txtboxLenFromPos" })

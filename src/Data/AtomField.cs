@@ -47,7 +47,7 @@ namespace FormatDefinition.Data
         this.Description = XmlEscaping.Unescape(e.SelectSingleNode("Description").InnerText);
         this.ReferenceID = XmlEscaping.Unescape(e.SelectSingleNode("ReferenceID").InnerText);
         // Conditions are read from the same element, which is the one written by
-        // WriteConditonsAsXML during save.
+        // WriteConditionsAsXML during save.
         this.Conditions.AddRange(LoadConditionsFromXML(e));
 
         XmlNode mappingNode = e.SelectSingleNode("Mappings");
@@ -117,7 +117,7 @@ namespace FormatDefinition.Data
       wt.WriteElementString("Description", XmlEscaping.Escape(this.Description));
       wt.WriteElementString("ReferenceID", XmlEscaping.Escape(this.ReferenceID));
 
-      WriteConditonsAsXML(wt);
+      WriteConditionsAsXML(wt);
 
       if (HasMapping)
       {

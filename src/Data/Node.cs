@@ -594,13 +594,13 @@ namespace FormatDefinition.Data
 		protected LocatingOptions m_locateOption; //delimiters, keyword or position
 		protected string m_startkw; //starting keyword
 		protected string m_endkw; //ending keyword
-		protected int m_lenkw; //length of StringWrapper with keyword help
-		protected int m_maxLenkw; //maximum length of StringWrapper with keyword help
+		protected int m_lenkw; //length of string with keyword help
+		protected int m_maxLenkw; //maximum length of string with keyword help
 		protected string m_prefix; //preceding keyword
 		protected string m_postfix;//following keyword
-		protected int m_position; //where to start the StringWrapper (position help)
-		protected int m_lenpos; //length of StringWrapper with position help
-		protected int m_maxLenpos; //maximum length of StringWrapper with position help
+		protected int m_position; //where to start the string (position help)
+		protected int m_lenpos; //length of string with position help
+		protected int m_maxLenpos; //maximum length of string with position help
 		protected bool m_delimiterIsRegex;
 		protected string m_delimiter; //delimiter	
 		protected int m_splittingIndex; //the index of this Segment/Field in the splitting
@@ -615,7 +615,7 @@ namespace FormatDefinition.Data
 		public abstract override void WriteAsXML(System.Xml.XmlTextWriter wt);
 		public abstract override IData Clone();
 
-		#region Construtors and related functions
+		#region Constructors and related functions
 
 		public NormalNode() 
 			: base()
@@ -915,7 +915,7 @@ namespace FormatDefinition.Data
 		/// Nothing is written when there are no conditions; LoadConditionsFromXML then returns an
 		/// empty list.
 		/// </summary>
-		protected void WriteConditonsAsXML(System.Xml.XmlTextWriter wt)
+		protected void WriteConditionsAsXML(System.Xml.XmlTextWriter wt)
 		{
 			if (m_alConditions.Count > 0)
 			{

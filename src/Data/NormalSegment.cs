@@ -302,7 +302,7 @@ namespace FormatDefinition.Data
                     break;
             }
 
-            WriteConditonsAsXML(wt);
+            WriteConditionsAsXML(wt);
 
             // Mappings is emitted only when HasMapping is true, because the loader infers
             // HasMapping from its presence.

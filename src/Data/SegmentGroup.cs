@@ -327,7 +327,7 @@ namespace FormatDefinition.Data
                     break;
             }
 
-            WriteConditonsAsXML(wt);
+            WriteConditionsAsXML(wt);
 
             // Mappings is written only when HasMapping is set, because the loader derives
             // HasMapping from the element's presence.

@@ -16,7 +16,7 @@ namespace FormatDefinition.UserControls
 		/// <summary> 
 		/// Required designer variable.
 		/// </summary>
-		private System.Windows.Forms.DataGrid dgConditons;
+		private System.Windows.Forms.DataGrid dgConditions;
 		private System.ComponentModel.Container components = null;
 		private ResourceManager m_rm = null;
 		private DataTable m_tbArguTypes = null;
@@ -69,24 +69,24 @@ namespace FormatDefinition.UserControls
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.dgConditons = new System.Windows.Forms.DataGrid();
+			this.dgConditions = new System.Windows.Forms.DataGrid();
 			this.contextMenu = new System.Windows.Forms.ContextMenu();
 			this.miDelete = new System.Windows.Forms.MenuItem();
-			((System.ComponentModel.ISupportInitialize)(this.dgConditons)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.dgConditions)).BeginInit();
 			this.SuspendLayout();
 			// 
-			// dgConditons
+			// dgConditions
 			// 
-			this.dgConditons.BackgroundColor = System.Drawing.Color.White;
-			this.dgConditons.CaptionVisible = false;
-			this.dgConditons.DataMember = "";
-			this.dgConditons.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.dgConditons.HeaderForeColor = System.Drawing.SystemColors.ControlText;
-			this.dgConditons.Location = new System.Drawing.Point(0, 0);
-			this.dgConditons.Name = "dgConditons";
-			this.dgConditons.Size = new System.Drawing.Size(330, 292);
-			this.dgConditons.TabIndex = 2;
-			this.dgConditons.MouseDown += new System.Windows.Forms.MouseEventHandler(this.dgConditons_MouseDown);
+			this.dgConditions.BackgroundColor = System.Drawing.Color.White;
+			this.dgConditions.CaptionVisible = false;
+			this.dgConditions.DataMember = "";
+			this.dgConditions.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.dgConditions.HeaderForeColor = System.Drawing.SystemColors.ControlText;
+			this.dgConditions.Location = new System.Drawing.Point(0, 0);
+			this.dgConditions.Name = "dgConditions";
+			this.dgConditions.Size = new System.Drawing.Size(330, 292);
+			this.dgConditions.TabIndex = 2;
+			this.dgConditions.MouseDown += new System.Windows.Forms.MouseEventHandler(this.dgConditions_MouseDown);
 			// 
 			// contextMenu
 			// 
@@ -101,13 +101,13 @@ namespace FormatDefinition.UserControls
 			// 
 			// ConditionUserCtrl
 			// 
-			this.Controls.Add(this.dgConditons);
+			this.Controls.Add(this.dgConditions);
 			this.DockPadding.Bottom = 20;
 			this.DockPadding.Right = 20;
 			this.Name = "ConditionUserCtrl";
 			this.Size = new System.Drawing.Size(350, 312);
 			this.Enter += new System.EventHandler(this.ConditionUserCtrl_Enter);
-			((System.ComponentModel.ISupportInitialize)(this.dgConditons)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.dgConditions)).EndInit();
 			this.ResumeLayout(false);
 
 		}
@@ -158,9 +158,9 @@ namespace FormatDefinition.UserControls
 				row["Operator2"] = cond.Operator2;
 				tb.Rows.Add(row);
 			}
-			dgConditons.DataSource = null;
+			dgConditions.DataSource = null;
 			DataView view = tb.DefaultView;
-			dgConditons.DataSource = tb;
+			dgConditions.DataSource = tb;
 
 			DataGridTableStyle cTable = new DataGridTableStyle();
 			DataGridEnabledTextBoxColumn dbcArg11 = new DataGridEnabledTextBoxColumn();
@@ -216,7 +216,7 @@ namespace FormatDefinition.UserControls
 			dbcArgType2.Width = 100;
 			if(m_tbBoolRelation == null)
 			{
-				m_tbBoolRelation = GetBoolRealtions();
+				m_tbBoolRelation = GetBoolRelations();
 			}
 			DataGridComboBoxColumn dbcRelation = new DataGridComboBoxColumn(m_tbBoolRelation.DefaultView, "Relation", "Rel_Id");
 			dbcRelation.HeaderText = m_frmFDT.FDResourceManager.GetString("FD_TXT_CON_AND_OR_8"); ;
@@ -242,18 +242,18 @@ namespace FormatDefinition.UserControls
 			cTable.GridLineColor = Color.FromArgb(239, 235, 222);
 			cTable.AllowSorting = false;
 			// The style of the node shown before goes first: a grid holds one style per mapping name.
-			dgConditons.TableStyles.Clear();
-			dgConditons.TableStyles.Add(cTable);
+			dgConditions.TableStyles.Clear();
+			dgConditions.TableStyles.Add(cTable);
 		}
 		public bool SaveData(ref Data.NormalNode node)
 		{
 			// Moving focus off the grid ends any cell edit in progress, so the DataTable holds
 			// what the user typed before it is read.
-			dgConditons.Parent.Focus();
+			dgConditions.Parent.Focus();
 			bool bChanged = false;		
 			ArrayList conditions = node.Conditions;
 			ArrayList newConds = new ArrayList();
-			DataTable tb = (DataTable)dgConditons.DataSource;
+			DataTable tb = (DataTable)dgConditions.DataSource;
 
 			Data.Mapping.Condition cond = null;
 			// Rows are matched to existing conditions by position. A different count marks the
@@ -338,7 +338,7 @@ namespace FormatDefinition.UserControls
 			{
 				// Grid column 0 is Type1, because the table style shows columns in its own order,
 				// not the DataTable's. A blank or unparsable type leaves Arg11 disabled.
-				int argType = int.Parse(dgConditons[e.RowNumber, 0].ToString());
+				int argType = int.Parse(dgConditions[e.RowNumber, 0].ToString());
 				if(argType == 1)
 					e.EnableValue = true;
 				else
@@ -352,7 +352,7 @@ namespace FormatDefinition.UserControls
 			try
 			{
 				// Column 4 is Type2. Arg21 is editable only while Type2 is 1.
-				int argType = int.Parse(dgConditons[e.RowNumber, 4].ToString());
+				int argType = int.Parse(dgConditions[e.RowNumber, 4].ToString());
 				if(argType == 1)
 					e.EnableValue = true;
 				else
@@ -365,8 +365,8 @@ namespace FormatDefinition.UserControls
 		public bool ValidateUserInput(string my_ref)
 		{
 			bool bValid = true;
-			DataTable tb = (DataTable)dgConditons.DataSource;
-			CurrencyManager cm = (CurrencyManager)dgConditons.BindingContext[tb];
+			DataTable tb = (DataTable)dgConditions.DataSource;
+			CurrencyManager cm = (CurrencyManager)dgConditions.BindingContext[tb];
 			// Commits an edit still open in the current row so validation sees it.
 			cm.EndCurrentEdit();
 			DataView dv = tb.DefaultView;
@@ -462,7 +462,7 @@ namespace FormatDefinition.UserControls
 			return tb;
 
 		}
-		private DataTable GetBoolRealtions()
+		private DataTable GetBoolRelations()
 		{
 			DataTable tb = new DataTable("Relations");
 			tb.Columns.Add("Relation", System.Type.GetType("System.String"));
@@ -482,7 +482,7 @@ namespace FormatDefinition.UserControls
 		}
 		private void cbox_SelectionChangeCommitted(object sender, System.EventArgs e)
 		{
-			dgConditons[dgConditons.CurrentCell] = ((ComboBox)sender).SelectedItem.ToString();
+			dgConditions[dgConditions.CurrentCell] = ((ComboBox)sender).SelectedItem.ToString();
 		}
 		/// <summary>
 		/// Must run before the first DisplayData, which builds the lookup lists from m_rm.
@@ -500,7 +500,7 @@ namespace FormatDefinition.UserControls
 		private bool ValidateUserInput(int rowNo, string my_ref)
 		{
 			bool bValid = true;
-			DataTable tb = (DataTable)dgConditons.DataSource;
+			DataTable tb = (DataTable)dgConditions.DataSource;
 			DataView dv = tb.DefaultView;
 			DataRowView rv = dv[rowNo];
 			DataRow row = rv.Row;
@@ -521,8 +521,8 @@ namespace FormatDefinition.UserControls
 					bValid = false;
 					Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_1_100"), m_rm.GetString("FD_TXT_CON_ARGUMENT1_SUBFIELD2_8")));
 					m_frmFDT.FDLogger.Write(string.Format("Column '{0}' doesn't allow nulls.", "Arg1-2"), System.Diagnostics.TraceLevel.Warning);
-					dgConditons.Focus();
-					dgConditons.CurrentCell = new DataGridCell(rowNo, 2);
+					dgConditions.Focus();
+					dgConditions.CurrentCell = new DataGridCell(rowNo, 2);
 				}
 			}	
 			
@@ -533,8 +533,8 @@ namespace FormatDefinition.UserControls
 					bValid = false;
 					Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_1_100"), m_rm.GetString("FD_TXT_CON_ARGUMENT1_TYPE_7")));
 					m_frmFDT.FDLogger.Write(string.Format("Column '{0}' doesn't allow nulls.", "Type1"), System.Diagnostics.TraceLevel.Warning);
-					dgConditons.Focus();
-					dgConditons.CurrentCell = new DataGridCell(rowNo, 0);
+					dgConditions.Focus();
+					dgConditions.CurrentCell = new DataGridCell(rowNo, 0);
 				}
 				else
 					type1 = int.Parse(row["Type1"].ToString());
@@ -546,8 +546,8 @@ namespace FormatDefinition.UserControls
 				bValid = false;
 				Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_2_100"), arg12));
 				m_frmFDT.FDLogger.Write(string.Format("The system parameter '{0}' does not exist.", arg12), System.Diagnostics.TraceLevel.Warning);
-				dgConditons.Focus();
-				dgConditons.CurrentCell = new DataGridCell(rowNo, 2);
+				dgConditions.Focus();
+				dgConditions.CurrentCell = new DataGridCell(rowNo, 2);
 			}
 			if(bValid && type1 == 2)
 			{
@@ -558,8 +558,8 @@ namespace FormatDefinition.UserControls
 					bValid = false;
 					Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_3_100"), arg12));
 					m_frmFDT.FDLogger.Write(string.Format("The reference No. '{0}' does not exist.", arg12), System.Diagnostics.TraceLevel.Warning);
-					dgConditons.Focus();
-					dgConditons.CurrentCell = new DataGridCell(rowNo, 2);
+					dgConditions.Focus();
+					dgConditions.CurrentCell = new DataGridCell(rowNo, 2);
 				}
 			}
 			
@@ -570,8 +570,8 @@ namespace FormatDefinition.UserControls
 				bValid = false;
 				Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_4_100"), m_rm.GetString("FD_TXT_CON_ARGUMENT1_TYPE_7"), m_rm.GetString("FD_TXT_ARG_TARGET_FIELD_25")));
 				m_frmFDT.FDLogger.Write(string.Format("Column '{0}' does not allow value '{1}' in bank statement format.", "Type1", "Database Field"), System.Diagnostics.TraceLevel.Warning);
-				dgConditons.Focus();
-				dgConditons.CurrentCell = new DataGridCell(rowNo, 0);
+				dgConditions.Focus();
+				dgConditions.CurrentCell = new DataGridCell(rowNo, 0);
 			}
 			if(bValid && type1 == 4)
 			{
@@ -588,8 +588,8 @@ namespace FormatDefinition.UserControls
 					bValid = false;
 					Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_1_100"), m_rm.GetString("FD_TXT_CON_OPERATOR_12")));
 					m_frmFDT.FDLogger.Write(string.Format("Column '{0}' doesn't allow nulls.", "Operator1"), System.Diagnostics.TraceLevel.Warning);
-					dgConditons.Focus();
-					dgConditons.CurrentCell = new DataGridCell(rowNo, 3);
+					dgConditions.Focus();
+					dgConditions.CurrentCell = new DataGridCell(rowNo, 3);
 				}
 				else
 				{
@@ -604,8 +604,8 @@ namespace FormatDefinition.UserControls
 					bValid = false;
 					Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_1_100"), m_rm.GetString("FD_TXT_CON_ARGUMENT2_SUBFIELD2_8")));
 					m_frmFDT.FDLogger.Write(string.Format("Column '{0}' doesn't allow nulls.", "Arg2-2"), System.Diagnostics.TraceLevel.Warning);
-					dgConditons.Focus();
-					dgConditons.CurrentCell = new DataGridCell(rowNo, 6);
+					dgConditions.Focus();
+					dgConditions.CurrentCell = new DataGridCell(rowNo, 6);
 				}
 			}		
 
@@ -616,8 +616,8 @@ namespace FormatDefinition.UserControls
 					bValid = false;
 					Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_1_100"), m_rm.GetString("FD_TXT_CON_ARGUMENT2_TYPE_7")));
 					m_frmFDT.FDLogger.Write(string.Format("Column '{0}' doesn't allow nulls.", "Type2"), System.Diagnostics.TraceLevel.Warning);
-					dgConditons.Focus();
-					dgConditons.CurrentCell = new DataGridCell(rowNo, 4);
+					dgConditions.Focus();
+					dgConditions.CurrentCell = new DataGridCell(rowNo, 4);
 				}
 				else
 					type2 = int.Parse(row["Type2"].ToString());
@@ -627,8 +627,8 @@ namespace FormatDefinition.UserControls
 				bValid = false;
 				Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_2_100"), arg22));
 				m_frmFDT.FDLogger.Write(string.Format("The system parameter '{0}' does not exist.", arg22), System.Diagnostics.TraceLevel.Warning);
-				dgConditons.Focus();
-				dgConditons.CurrentCell = new DataGridCell(rowNo, 6);
+				dgConditions.Focus();
+				dgConditions.CurrentCell = new DataGridCell(rowNo, 6);
 			}
 			if(bValid && type2 == 2)
 			{
@@ -638,8 +638,8 @@ namespace FormatDefinition.UserControls
 					bValid = false;
 					Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_3_100"), arg22));
 					m_frmFDT.FDLogger.Write(string.Format("The reference no. '{0}' does not exist.", arg22), System.Diagnostics.TraceLevel.Warning);
-					dgConditons.Focus();
-					dgConditons.CurrentCell = new DataGridCell(rowNo, 6);
+					dgConditions.Focus();
+					dgConditions.CurrentCell = new DataGridCell(rowNo, 6);
 				}
 			}
 			
@@ -648,8 +648,8 @@ namespace FormatDefinition.UserControls
 				bValid = false;
 				Data.ExceptionHelper.PopupErrorMessage(string.Format(m_rm.GetString("FD_TXT_CONDITION_RULE_4_100"), m_rm.GetString("FD_TXT_CON_ARGUMENT2_TYPE_7"), m_rm.GetString("FD_TXT_ARG_TARGET_FIELD_25")));
 				m_frmFDT.FDLogger.Write(string.Format("Column '{0}' does not allow value '{1}' in bank statement format.", "Type2", "Database Field"), System.Diagnostics.TraceLevel.Warning);
-				dgConditons.Focus();
-				dgConditons.CurrentCell = new DataGridCell(rowNo, 4);
+				dgConditions.Focus();
+				dgConditions.CurrentCell = new DataGridCell(rowNo, 4);
 			}
 			if(bValid && type2 == 4)
 			{
@@ -661,26 +661,26 @@ namespace FormatDefinition.UserControls
 		}
 		public void DeleteCondition()
 		{
-			DataTable tb = (DataTable)dgConditons.DataSource;
-			dgConditons.Select(dgConditons.CurrentCell.RowNumber);
+			DataTable tb = (DataTable)dgConditions.DataSource;
+			dgConditions.Select(dgConditions.CurrentCell.RowNumber);
 			// A row number at or past Rows.Count belongs to a row that the view holds but the
 			// table does not yet hold, such as a new row still being added. That row is removed
 			// through the view without asking.
-			if(dgConditons.CurrentCell.RowNumber < tb.Rows.Count)
+			if(dgConditions.CurrentCell.RowNumber < tb.Rows.Count)
 			{
 				System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(this, m_rm.GetString("FD_TXT_DELETE_A_CONDITION_70"), "", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 				if(result == System.Windows.Forms.DialogResult.Yes)
 				{
-					tb.Rows[dgConditons.CurrentCell.RowNumber].Delete();
-					dgConditons.DataSource = tb;
+					tb.Rows[dgConditions.CurrentCell.RowNumber].Delete();
+					dgConditions.DataSource = tb;
 				}
 			}
 			else
 			{
-				if(dgConditons.CurrentCell.RowNumber < tb.DefaultView.Count)
+				if(dgConditions.CurrentCell.RowNumber < tb.DefaultView.Count)
 				{
-					tb.DefaultView[dgConditons.CurrentCell.RowNumber].Delete();
-					dgConditons.DataSource = tb;
+					tb.DefaultView[dgConditions.CurrentCell.RowNumber].Delete();
+					dgConditions.DataSource = tb;
 				}
 			}
 		}
@@ -689,7 +689,7 @@ namespace FormatDefinition.UserControls
 			DeleteCondition();
 		}
 
-		private void dgConditons_MouseDown(object sender, MouseEventArgs e)
+		private void dgConditions_MouseDown(object sender, MouseEventArgs e)
 		{
 			// The grid fills the control from (0, 0) with padding only at the right and bottom, so
 			// grid coordinates can be used as control coordinates.
@@ -701,7 +701,7 @@ namespace FormatDefinition.UserControls
 		{
 			// Entering the panel puts the cursor on the first row's Arg11 cell, which is display
 			// column 1.
-			this.dgConditons.CurrentCell = new DataGridCell(0, 1);
+			this.dgConditions.CurrentCell = new DataGridCell(0, 1);
 		}
 	}
 }

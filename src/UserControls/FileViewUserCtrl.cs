@@ -249,7 +249,7 @@ namespace FormatDefinition.UserControls
 		{
 			m_enablePreview = on;
 			if (on)
-				m_frmFDT.PreveiwNodeInFile();
+				m_frmFDT.PreviewNodeInFile();
 			else
 				ClearHighlight();
 		}
@@ -319,7 +319,7 @@ namespace FormatDefinition.UserControls
 			{
 				EndProgress();
 			}
-			m_frmFDT.PreveiwNodeInFile();
+			m_frmFDT.PreviewNodeInFile();
 		}
 
 		/// <summary>

@@ -247,7 +247,7 @@ namespace FormatDefinition.UserControls
 			this.ucFileSetting.FieldDelimiter = "";
 			this.ucFileSetting.FieldsWithDelimiter = false;
 			this.ucFileSetting.FileWithLines = false;
-			this.ucFileSetting.FixedLineLenth = -1;
+			this.ucFileSetting.FixedLineLength = -1;
 			this.ucFileSetting.LineFeed = "";
 			this.ucFileSetting.Location = new System.Drawing.Point(5, 8);
 			this.ucFileSetting.Name = "ucFileSetting";
@@ -426,7 +426,7 @@ namespace FormatDefinition.UserControls
 						if(root.FileWithLines)
 						{
 							ucFileSetting.LineFeed = root.LineFeed;										
-							ucFileSetting.FixedLineLenth = root.FixedLineLength;
+							ucFileSetting.FixedLineLength = root.FixedLineLength;
 						}
 						ucFileSetting.FieldsWithDelimiter = root.FieldsWithDelimiters;
 						if(root.FieldsWithDelimiters)
@@ -796,9 +796,9 @@ namespace FormatDefinition.UserControls
 								root.LineFeed = ucFileSetting.LineFeed;
 								isModified = true;
 							}
-							if(root.FixedLineLength != ucFileSetting.FixedLineLenth)
+							if(root.FixedLineLength != ucFileSetting.FixedLineLength)
 							{
-								root.FixedLineLength = ucFileSetting.FixedLineLenth;
+								root.FixedLineLength = ucFileSetting.FixedLineLength;
 								isModified = true;
 							}
 						}
@@ -917,12 +917,12 @@ namespace FormatDefinition.UserControls
 					// The status text is built from the localized pattern where "%s" was replaced
 					// by "{0}" in Localize; it needs Localize to have run first or the format
 					// string is null.
-					m_frmFDT.DispalyStatus(String.Format(m_localString_status, ((IData)m_treeview.SelectedNode.Tag).Name));
+					m_frmFDT.DisplayStatus(String.Format(m_localString_status, ((IData)m_treeview.SelectedNode.Tag).Name));
 					m_frmFDT.FormatChanged = true;
 				}
 				else if(isModified == false)
 				{
-					m_frmFDT.DispalyStatus("");
+					m_frmFDT.DisplayStatus("");
 				}
 				return isModified;
 			}
@@ -957,15 +957,15 @@ namespace FormatDefinition.UserControls
 			RegexError error = RegexError.SUCCESS;
 			if(m_treeview.SelectedNode.ImageIndex == 1)		// segment group
 			{
-				error = ucSegGrpAttr.CheckRegxIntergrity(node);
+				error = ucSegGrpAttr.CheckRegexIntegrity(node);
 			}
 			else if(m_treeview.SelectedNode.ImageIndex == 2)	// normal segment
 			{
-				error = ucNormSegAttr.CheckRegxIntergrity(node);
+				error = ucNormSegAttr.CheckRegexIntegrity(node);
 			}
 			else if(m_treeview.SelectedNode.ImageIndex == 3 || m_treeview.SelectedNode.ImageIndex == 4)		// normal field / Conditional field
 			{
-				error = ucNormFldAttr.CheckRegxIntergrity(node);
+				error = ucNormFldAttr.CheckRegexIntegrity(node);
 			}
 
 			switch(error)

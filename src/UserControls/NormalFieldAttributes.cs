@@ -1346,7 +1346,7 @@ namespace FormatDefinition.UserControls
 		/// panel's own option, not by nd; only one error is reported even when several fields are
 		/// bad.
 		/// </summary>
-		public RegexError CheckRegxIntergrity(Node nd)
+		public RegexError CheckRegexIntegrity(Node nd)
 		{
 			RegexError err = RegexError.SUCCESS;
 

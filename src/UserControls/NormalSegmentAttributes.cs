@@ -1103,7 +1103,7 @@ namespace FormatDefinition.UserControls {
 		}
 
 		#region Regular expression syntax check
-		public FormatDefinition.Data.RegexError CheckRegxIntergrity(FormatDefinition.Data.Node nd){
+		public FormatDefinition.Data.RegexError CheckRegexIntegrity(FormatDefinition.Data.Node nd){
 			FormatDefinition.Data.RegexError result = FormatDefinition.Data.RegexError.SUCCESS;
 			
 			// NONE is reported as an error, and BOTTOMUP falls through with SUCCESS.

@@ -1210,7 +1210,7 @@ namespace FormatDefinition.UserControls
 		/// Returns the first problem found for the current locating option, or SUCCESS. Only the
 		/// chosen option's fields are checked; the others are ignored.
 		/// </summary>
-		public RegexError CheckRegxIntergrity(Node nd)
+		public RegexError CheckRegexIntegrity(Node nd)
 		{
 			RegexError error = RegexError.SUCCESS;
 

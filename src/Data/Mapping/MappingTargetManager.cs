@@ -1430,7 +1430,7 @@ namespace FormatDefinition.Data.Mapping
 		#endregion
 
 
-		#region IZIUnit Members
+		#region IMappingTargetManager Members
 
 		/// <summary>
 		/// Get the tables of the target tree

@@ -9,6 +9,12 @@ namespace FormatDefinition.Utility
     public delegate void SetBoolValueCallBack(bool b);
     public delegate void SetColorCallBack(Color c);
     public delegate void SetIntValueCallBack(int i);
-    public delegate string GetSringValueCallBack();
+    public delegate string GetStringValueCallBack();
     public delegate void SetStringValueCallBack(string s);
+
+    /// <summary>
+    /// Callbacks that supply a color or a float value when asked.
+    /// </summary>
+    public delegate Color GetColorCallBack();
+    public delegate float GetFloatValueCallBack();
 }

@@ -544,7 +544,7 @@ namespace FormatDefinition.UserControls
 			{
 				// Build the text as it would look after the key replaces the current selection.
 				// Parsing it rejects input that overflows int: "2147483647" plus another digit
-				// fails and is discarded. This keeps the FixedLineLenth getter from throwing.
+				// fails and is discarded. This keeps the FixedLineLength getter from throwing.
 				string snew = this.txtLineLength.Text.Substring(0,this.txtLineLength.SelectionStart)
 					+ e.KeyChar.ToString()
 					+ this.txtLineLength.Text.Substring(this.txtLineLength.SelectionStart + this.txtLineLength.SelectionLength,
@@ -559,7 +559,7 @@ namespace FormatDefinition.UserControls
 
 		/// <summary>
 		/// Text pasted into the box passes the KeyPress filter: a text that is not a whole number
-		/// in int range is undone, so the FixedLineLenth getter does not throw.
+		/// in int range is undone, so the FixedLineLength getter does not throw.
 		/// </summary>
 		private void txtLineLength_TextChanged(object sender, System.EventArgs e)
 		{
@@ -591,7 +591,7 @@ namespace FormatDefinition.UserControls
 			set
 			{
 				// The setter clears both line texts. Set this flag before LineFeed and
-				// FixedLineLenth, or their values are wiped.
+				// FixedLineLength, or their values are wiped.
 				this.chkboxFileWithLines.Checked = value;
 				this.pnlLineSetting.Enabled = value;
 				this.txtLineFeed.Text = "";
@@ -615,7 +615,7 @@ namespace FormatDefinition.UserControls
 			}
 		}
 
-		public int FixedLineLenth
+		public int FixedLineLength
 		{
 			set
 			{
