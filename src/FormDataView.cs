@@ -734,12 +734,12 @@ namespace FormatDefinition
             foreach (object o in m_frmFDT.FormatRoot.AllNodes.Values)
             {
                 TechnicalField fld = o as TechnicalField;
-                if (fld == null || fld.ReferedNodeID == null || fld.ReferedNodeID.Length == 0
+                if (fld == null || fld.ReferredNodeID == null || fld.ReferredNodeID.Length == 0
                     || fld.CalculationType < CalculationType.SUM || fld.CalculationType > CalculationType.ABS_SUM)
                 {
                     continue;
                 }
-                XmlNodeList referred = xmlCResult.GetElementsByTagName(fld.ReferedNodeID);
+                XmlNodeList referred = xmlCResult.GetElementsByTagName(fld.ReferredNodeID);
                 decimal value = 0;
                 if (fld.CalculationType == CalculationType.OCCURRENCE)
                 {

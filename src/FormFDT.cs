@@ -871,10 +871,7 @@ namespace FormatDefinition
 		{
             m_logger.Write("A New Format Defintion Window [" + Thread.CurrentThread.Name + "] is Opened.", TraceLevel.Info);
             m_logger.Write("Language is " + m_language, TraceLevel.Info);
-			
-			//Activate the MappingTarget class
-			bool af =  MappingTargetManager.OpenMappingFunction;
-            
+
             #region Initialize menu items and bars
 			//Set the enable/disable status of the menu items and the slide bar
 			

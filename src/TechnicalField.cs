@@ -10,20 +10,20 @@ namespace FormatDefinition {
         /// 1 to 3 are the known calculations, and 4 means undefined.
         /// </summary>
         public class TechnicalField : Field {
-            public string m_referedNodeID;
+            public string m_referredNodeID;
             public int m_calcType;
 
             public TechnicalField(string name)
                 : base(name) {
                 m_type = 6;
-                m_referedNodeID = "";
+                m_referredNodeID = "";
                 m_calcType = 4;
             }
 
             public TechnicalField(string name, int index)
                 : base(name, index) {
                 m_type = 6;
-                m_referedNodeID = "";
+                m_referredNodeID = "";
                 m_calcType = 4;
             }
 
@@ -58,7 +58,7 @@ namespace FormatDefinition {
 
                     // Step 8: get the reference to the field/group to be handled from xml file
                     if (e.SelectSingleNode("CalculationMethod") != null) {
-                        ReferedNodeID = e.SelectSingleNode("CalculationMethod/ReferenceID").InnerText;
+                        ReferredNodeID = e.SelectSingleNode("CalculationMethod/ReferenceID").InnerText;
                         // Any unknown text maps to 4, which is saved as "Undefined" and so reloads
                         // as 4 again.
                         switch (e.SelectSingleNode("CalculationMethod/CalculationType").InnerText) {
@@ -77,7 +77,7 @@ namespace FormatDefinition {
                         }
                     }
                     else {
-                        ReferedNodeID = "";
+                        ReferredNodeID = "";
                         CalculationType = Data.CalculationType.NONE;
                     }
 
@@ -135,7 +135,7 @@ namespace FormatDefinition {
                 // CalculationMethod is always written, even when no node is referred to, so the
                 // reference saves as an empty string.
                 wt.WriteStartElement("CalculationMethod");
-                wt.WriteElementString("ReferenceID", ReferedNodeID.ToString());
+                wt.WriteElementString("ReferenceID", ReferredNodeID.ToString());
 
                 switch (CalculationType) {
                     case Data.CalculationType.SUM:
@@ -201,20 +201,20 @@ namespace FormatDefinition {
             public override IData Clone() {
                 TechnicalField e = new TechnicalField(Utility.Clone(Name));
                 e.CloneData(this);
-                e.ReferedNodeID = ReferedNodeID;
+                e.ReferredNodeID = ReferredNodeID;
                 e.CalculationType = CalculationType;
 				return e;
 			}
 
-			public string ReferedNodeID
+			public string ReferredNodeID
 			{
 				get
 				{
-					return m_referedNodeID;
+					return m_referredNodeID;
 				}
 				set
 				{
-					m_referedNodeID = value;
+					m_referredNodeID = value;
 				}
 			}
 

@@ -107,10 +107,10 @@ namespace FormatDefinition.Tests
 				NormalNode amount = Add(row, NodeType.NORMALFLD, "-?\\d+(\\.\\d+)?");
 				NormalNode total = Add(root, NodeType.NORMALSEG, "TOT");
 				TechnicalField sum = (TechnicalField)total.AddChildNode(NodeType.TECHFLD);
-				sum.ReferedNodeID = amount.NodeID;
+				sum.ReferredNodeID = amount.NodeID;
 				sum.CalculationType = CalculationType.SUM;
 				TechnicalField count = (TechnicalField)total.AddChildNode(NodeType.TECHFLD);
-				count.ReferedNodeID = amount.NodeID;
+				count.ReferredNodeID = amount.NodeID;
 				count.CalculationType = CalculationType.OCCURRENCE;
 				root.GenerateAllRegex();
 

@@ -311,10 +311,10 @@ namespace FormatDefinition.Tests
 				Assert.Equal("a\"b", XmlEscaping.Unescape("a&quot;b"));
 
 				TechnicalField calc = (TechnicalField)seg.AddChildNode(NodeType.TECHFLD);
-				calc.ReferedNodeID = seg.NodeID;
+				calc.ReferredNodeID = seg.NodeID;
 				calc.CalculationType = CalculationType.SUM;
 				TechnicalField copy = (TechnicalField)calc.Clone();
-				Assert.Equal(seg.NodeID, copy.ReferedNodeID);
+				Assert.Equal(seg.NodeID, copy.ReferredNodeID);
 				Assert.Equal(CalculationType.SUM, copy.CalculationType);
 			});
 		}
@@ -346,7 +346,7 @@ namespace FormatDefinition.Tests
 				((NormalNode)n[3]).LengthWhenPosition = 8;
 				((NormalNode)n[4]).LocatingOption = LocatingOptions.MANUAL;
 				((NormalNode)n[4]).ManualRegex = "[CD]";
-				((TechnicalField)n[5]).ReferedNodeID = n[3].NodeID;
+				((TechnicalField)n[5]).ReferredNodeID = n[3].NodeID;
 				((TechnicalField)n[5]).CalculationType = CalculationType.SUM;
 				((Field)n[6]).HasMapping = true;
 				((Field)n[6]).MappingTargetTable = "BankStatements\\BankStatement\\Rows\\BankStatementRow";

@@ -32,7 +32,7 @@ namespace FormatDefinition.Data
 		/// <summary>
 		/// Keyed collection of nodes that other nodes refer to.
 		/// </summary>
-		private Hashtable m_htReferedNode; // this is used to record all nodes that has been referred
+		private Hashtable m_htReferredNode; // this is used to record all nodes that has been referred
 		/// <summary>
 		/// Keyed by node ID; it holds every node of the tree, nested segments and fields included.
 		/// </summary>
@@ -72,7 +72,7 @@ namespace FormatDefinition.Data
             // A new tree defaults to code page 28591 until the user picks another.
             m_encoding = 28591;		//ASCII
 
-			m_htReferedNode = new Hashtable();
+			m_htReferredNode = new Hashtable();
 			m_htAllNodes = new Hashtable();
 
             if (FormatDefinition.Data.Mapping.MappingTargetManager.OpenMappingFunction == true)
@@ -114,7 +114,7 @@ namespace FormatDefinition.Data
 
                     m_type = NodeType.ROOT;
 
-                    m_htReferedNode = new Hashtable();
+                    m_htReferredNode = new Hashtable();
                     m_htAllNodes = new Hashtable();
 
                     if (FormatDefinition.Data.Mapping.MappingTargetManager.OpenMappingFunction == true)
@@ -756,8 +756,8 @@ namespace FormatDefinition.Data
 
 		public Hashtable ReferredNodes
 		{
-			get {return m_htReferedNode;}
-			set {m_htReferedNode = value;}
+			get {return m_htReferredNode;}
+			set {m_htReferredNode = value;}
 		}
 		public Hashtable AllNodes
 		{

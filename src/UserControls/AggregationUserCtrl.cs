@@ -63,7 +63,7 @@ namespace FormatDefinition.UserControls
 
 			DataRow dr = dt.NewRow();
 
-			dr["ReferenceID"]= fld.ReferedNodeID;
+			dr["ReferenceID"]= fld.ReferredNodeID;
 			dr["AggType"]= fld.CalculationType;
 
 			dt.Rows.Add(dr);
@@ -103,7 +103,7 @@ namespace FormatDefinition.UserControls
 
 
 			// The combo shows the reference id and stores the node id in ReferenceID, so
-			// ReferedNodeID ends up holding a node id.
+			// ReferredNodeID ends up holding a node id.
 			DataGridComboBoxColumn referenceIDCol = new DataGridComboBoxColumn(dtNodeRefIDs.DefaultView,"ReferenceID","NodeID");
 			referenceIDCol.HeaderText = rm.GetString("FD_TXT_NODE_REFID_23");
 			referenceIDCol.MappingName = "ReferenceID";
@@ -177,9 +177,9 @@ namespace FormatDefinition.UserControls
 
 			// blnChanged lets the caller know whether the field was changed. fld must be a
 			// TechnicalField, or objTechField is null here.
-			if (objTechField.ReferedNodeID != nodeRefId)
+			if (objTechField.ReferredNodeID != nodeRefId)
 			{
-				objTechField.ReferedNodeID = nodeRefId;
+				objTechField.ReferredNodeID = nodeRefId;
 				blnChanged = true;
 			}
 

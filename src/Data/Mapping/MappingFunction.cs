@@ -124,10 +124,6 @@ namespace FormatDefinition.Data.Mapping
 
                 MappingOperand operand;
 
-                XmlElement newVar;
-
-                string strVarName;
-
                 while (eor.MoveNext())
                 {
                     //===计算=====================
