@@ -117,17 +117,17 @@ namespace FormatDefinition.UserControls
 
 			dr = dtAggTypes.NewRow();
 			dr["Name"] = rm.GetString("FD_TXT_CALCULATION_SUM_38");
-			dr["ID"] = 1;
+			dr["ID"] = CalculationType.SUM;
 			dtAggTypes.Rows.Add(dr);
 
 			dr = dtAggTypes.NewRow();
 			dr["Name"] = rm.GetString("FD_TXT_CALCULATION_Occur_38");
-			dr["ID"] = 2;
+			dr["ID"] = CalculationType.OCCURRENCE;
 			dtAggTypes.Rows.Add(dr);
 		
 			dr = dtAggTypes.NewRow();
 			dr["Name"] = rm.GetString("FD_TXT_CALCULATION_SUM_ABS_38");
-			dr["ID"] = 3;
+			dr["ID"] = CalculationType.ABS_SUM;
 			dtAggTypes.Rows.Add(dr);
 
 			DataGridComboBoxColumn aggTypeCol = new DataGridComboBoxColumn(dtAggTypes.DefaultView,"Name","ID");

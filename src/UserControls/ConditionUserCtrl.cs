@@ -339,7 +339,7 @@ namespace FormatDefinition.UserControls
 				// Grid column 0 is Type1, because the table style shows columns in its own order,
 				// not the DataTable's. A blank or unparsable type leaves Arg11 disabled.
 				int argType = int.Parse(dgConditions[e.RowNumber, 0].ToString());
-				if(argType == 1)
+				if(argType == Data.ArgumentType.DATABASE)
 					e.EnableValue = true;
 				else
 					e.EnableValue = false;
@@ -353,7 +353,7 @@ namespace FormatDefinition.UserControls
 			{
 				// Column 4 is Type2. Arg21 is editable only while Type2 is 1.
 				int argType = int.Parse(dgConditions[e.RowNumber, 4].ToString());
-				if(argType == 1)
+				if(argType == Data.ArgumentType.DATABASE)
 					e.EnableValue = true;
 				else
 					e.EnableValue = false;
@@ -388,27 +388,27 @@ namespace FormatDefinition.UserControls
 			row["Type"] = m_rm.GetString("FD_TXT_ARG_CONSTANT_25");
 			// SaveData writes these ids into Condition.Type1 and Type2, so renumbering them
 			// changes what existing conditions mean.
-			row["Type_Id"] = 0;
+			row["Type_Id"] = Data.ArgumentType.CONST;
 			tb.Rows.Add(row);
 
 			row = tb.NewRow();
 			row["Type"] = m_rm.GetString("FD_TXT_ARG_TARGET_FIELD_25");
-			row["Type_Id"] = 1;
+			row["Type_Id"] = Data.ArgumentType.DATABASE;
 			tb.Rows.Add(row);
 
 			row = tb.NewRow();
 			row["Type"] = m_rm.GetString("FD_TXT_ARG_REFERENCE_25");
-			row["Type_Id"] = 2;
+			row["Type_Id"] = Data.ArgumentType.REFERENCE;
 			tb.Rows.Add(row);
 
 			row = tb.NewRow();
 			row["Type"] = m_rm.GetString("FD_TXT_ARG_SYSTEM_25");
-			row["Type_Id"] = 3;
+			row["Type_Id"] = Data.ArgumentType.SYSTEMPARAMETER;
 			tb.Rows.Add(row);
 			
 			row = tb.NewRow();
 			row["Type"] = m_rm.GetString("FD_TXT_MAPPING_METHOD_20");
-			row["Type_Id"] = 4;
+			row["Type_Id"] = Data.ArgumentType.MAPPINGMETHOD;
 			tb.Rows.Add(row);
 			return tb;			
 		}
@@ -421,42 +421,42 @@ namespace FormatDefinition.UserControls
 			row["Operator"] = m_rm.GetString("FD_TXT_OPERATOR_EQ_32");
 			// SaveData writes these ids into Condition.Operator1. The numbering jumps from 5 to
 			// 10, so an id is not a list position.
-			row["Op_Id"] = 0;
+			row["Op_Id"] = Data.OperatorType.EQ;
 			tb.Rows.Add(row);
 
 			row = tb.NewRow();
 			row["Operator"] = m_rm.GetString("FD_TXT_OPERATOR_NE_32");
-			row["Op_Id"] = 1;
+			row["Op_Id"] = Data.OperatorType.NE;
 			tb.Rows.Add(row);
 
 			row = tb.NewRow();
 			row["Operator"] = m_rm.GetString("FD_TXT_OPERATOR_GE_32");
-			row["Op_Id"] = 2;
+			row["Op_Id"] = Data.OperatorType.GE;
 			tb.Rows.Add(row);
 
 			row = tb.NewRow();
 			row["Operator"] = m_rm.GetString("FD_TXT_OPERATOR_LE_32");
-			row["Op_Id"] = 3;
+			row["Op_Id"] = Data.OperatorType.LE;
 			tb.Rows.Add(row);
 			
 			row = tb.NewRow();
 			row["Operator"] = m_rm.GetString("FD_TXT_OPERATOR_GT_32");
-			row["Op_Id"] = 4;
+			row["Op_Id"] = Data.OperatorType.GT;
 			tb.Rows.Add(row);
 
 			row = tb.NewRow();
 			row["Operator"] = m_rm.GetString("FD_TXT_OPERATOR_LT_32");
-			row["Op_Id"] = 5;
+			row["Op_Id"] = Data.OperatorType.LT;
 			tb.Rows.Add(row);
 
 			row = tb.NewRow();
 			row["Operator"] = m_rm.GetString("FD_TXT_OPERATOR_CS_32");
-			row["Op_Id"] = 10;
+			row["Op_Id"] = Data.OperatorType.CS;
 			tb.Rows.Add(row);
 
 			row = tb.NewRow();
 			row["Operator"] = m_rm.GetString("FD_TXT_OPERATOR_NS_32");
-			row["Op_Id"] = 11;
+			row["Op_Id"] = Data.OperatorType.NS;
 			tb.Rows.Add(row);
 
 			return tb;
@@ -470,12 +470,12 @@ namespace FormatDefinition.UserControls
 			DataRow row = tb.NewRow();
 			row["Relation"] = m_rm.GetString("FD_TXT_AND_5");
 			// Rel_Id 0 matches the default given to Operator2, so new rows start as AND.
-			row["Rel_Id"] = 0;
+			row["Rel_Id"] = Data.BoolRelationType.AND;
 			tb.Rows.Add(row);
 
 			row = tb.NewRow();
 			row["Relation"] = m_rm.GetString("FD_TXT_OR_5");
-			row["Rel_Id"] = 1;
+			row["Rel_Id"] = Data.BoolRelationType.OR;
 			tb.Rows.Add(row);
 
 			return tb;
